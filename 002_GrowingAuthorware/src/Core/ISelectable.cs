@@ -1,0 +1,7 @@
+namespace Growing.Authorware.Core
+{
+    public interface ISelectable
+    {
+        bool IsSelected { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using EJiang.CoreLibrary.Tool;
+using EJiang.SharePluginLibrary;
+using Quabetor.CoursewareLibPlugin.Common;
+using Quabetor.CoursewareLibPlugin.Helper;
+using Quabetor.CoursewareLibPlugin.ServerAPIs;
+using Quabetor.CoursewareLibPlugin.ViewModels.Common;
+using Newtonsoft.Json.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using static Quabetor.CoursewareLibPlugin.Common.Ex;
+
+namespace Quabetor.CoursewareLibPlugin.Views.Common
+{
+    /// <summary>
+    /// UCRecommandFollow.xaml 的交互逻辑
+    /// </summary>
+    public partial class UCRecommandFollow : UserControl
+    {
+        /// <summary>
+        /// No state of its own; InitializeComponent only loads the XAML layout, an empty Grid.
+        /// </summary>
+        public UCRecommandFollow()
+        {
+            InitializeComponent();
+        }
+    }
+}
