@@ -38,7 +38,7 @@ namespace Growing.Authorware
         //视频文件
         private string VideoFilter = "视频文件(*.avi;*.mpg;*.3gp;*.mov;*.mp4;*.wmv)|*.avi;*.mpg;*.3gp;*.mov;*.mp4;*.wmv";
         //音频文件
-        private string SoundFilter = "音频文件(*.mp3;*wav;*.MIDI)|*.mp3;*wav;*.MIDI";
+        private string SoundFilter = "音频文件(*.mp3;*.wav;*.MIDI)|*.mp3;*.wav;*.MIDI";
         //flash文件
         private string FlashFilter = "flash文件(*.swf)|*.swf";
 
@@ -176,12 +176,12 @@ namespace Growing.Authorware
         public ICommand RestoreCommand { get { return new RelayCommand(() => { currentSlide.GrowingCommandFactory.Restore(); }, () => currentSlide?.GrowingCommandFactory.CanUndo ?? false); } }
         public bool CanUndo()
         {
-            return currentSlide.GrowingCommandFactory.CanUndo;
+            return currentSlide?.GrowingCommandFactory.CanUndo ?? false;
         }
 
         public bool CanRedo()
         {
-            return currentSlide.GrowingCommandFactory.CanRedo;
+            return currentSlide?.GrowingCommandFactory.CanRedo ?? false;
         }
         /// <summary>
         /// 上移一项
@@ -347,7 +347,7 @@ namespace Growing.Authorware
                 {
                     // Groups are excluded and the rest are ordered by z-index, so the new group
                     // receives its members in stacking order.
-                    var elements = CurrentSlide.Part.SelectionService.CurrentSelection.OfType<Element>().Where(item => !item.IsGroup).OrderBy(item => Panel.GetZIndex(item));
+                    var elements = CurrentSlide.Part.SelectionService.CurrentSelection.OfType<Element>().Where(item => !item.IsGroup).OrderBy(item => Panel.GetZIndex(item)).ToList();
                     GroupElement groupElement = CurrentSlide.Group(null, elements);
                     CurrentSlide.GrowingCommandFactory.Enqueue(new ElementGroupCommand(CurrentSlide, groupElement, elements.ToList()));
                 }, Group_Enabled);
@@ -1055,6 +1055,24 @@ namespace Growing.Authorware
         {
             get { return coverPath; }
             set { coverPath = value; }
+        }
+        private string authorId;
+        /// <summary>
+        /// 作者
+        /// </summary>
+        public string AuthorId
+        {
+            get { return authorId; }
+            set { authorId = value; }
+        }
+        private string seriesId;
+        /// <summary>
+        /// 系列
+        /// </summary>
+        public string SeriesId
+        {
+            get { return seriesId; }
+            set { seriesId = value; }
         }
         #endregion
         #region 事件

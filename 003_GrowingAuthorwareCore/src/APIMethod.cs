@@ -79,6 +79,123 @@ namespace Growing.AuthorwareCore
         /// </summary>
         public static string GetGuideTargetList = @"/api/GuideTarget/GetGuideTargetList";
         public static string AddCoursewareGuideTarget = @"/api/GuideTarget/AddCoursewareGuideTarget";
+
+        /// <summary>
+        /// Account (login, password) of the platform.
+        /// </summary>
+        public static string ValidLogin = @"/api/Account/ValidLogin";
+        public static string UpdatePassword = @"/api/Account/UpdatePassword";
+
+        /// <summary>
+        /// Software configuration and update check, called on ConfigBase.SoftAPIWebSite.
+        /// </summary>
+        public static string GetSoftInfoById = @"/api/Soft/GetSoftInfoById";
+
+        /// <summary>
+        /// Classes and semesters of the teacher.
+        /// </summary>
+        public static string GetClassListByTeacher = @"/api/Class/GetClassListByTeacher";
+        public static string GetSemesterByClass = @"/api/Class/GetSemesterByClass";
+
+        /// <summary>
+        /// Live meetings (MeetingLive plug-in).
+        /// </summary>
+        public static string GetMeetingList = @"/api/Meeting/GetMeetingList";
+        public static string GetMeetingInfo = @"/api/Meeting/GetMeetingInfo";
+
+        /// <summary>
+        /// File upload, called on SoftInfoModel.FileUrl.
+        /// </summary>
+        public static string UploadFile = @"/api/FileUpload/UploadFile";
+
+        /// <summary>
+        /// Courseware library (CoursewareLib plug-in).
+        /// </summary>
+        public static string AddCommentInCourseLib = @"/api/CourseLib/AddCommentInCourseLib";
+        public static string AddCourseArrange = @"/api/CourseLib/AddCourseArrange";
+        public static string AddCourseCollect = @"/api/CourseLib/AddCourseCollect";
+        public static string AddCourseCopy = @"/api/CourseLib/AddCourseCopy";
+        public static string AddCourseGood = @"/api/CourseLib/AddCourseGood";
+        public static string AddCoursePublish = @"/api/CourseLib/AddCoursePublish";
+        public static string AddCourseRecordShare = @"/api/CourseLib/AddCourseRecordShare";
+        public static string AddCourseVideo = @"/api/CourseLib/AddCourseVideo";
+        public static string AddFollow = @"/api/CourseLib/AddFollow";
+        public static string AddReply = @"/api/CourseLib/AddReply";
+        public static string DelCommentInCourseLib = @"/api/CourseLib/DelCommentInCourseLib";
+        public static string DelCourse = @"/api/CourseLib/DelCourse";
+        public static string DelCourseArrange = @"/api/CourseLib/DelCourseArrange";
+        public static string DelCourseCollect = @"/api/CourseLib/DelCourseCollect";
+        public static string DelCoursePublish = @"/api/CourseLib/DelCoursePublish";
+        public static string DelCourseRecordShare = @"/api/CourseLib/DelCourseRecordShare";
+        public static string DelCourseVideo = @"/api/CourseLib/DelCourseVideo";
+        public static string DelFollow = @"/api/CourseLib/DelFollow";
+        public static string DelReplyInCourseLib = @"/api/CourseLib/DelReplyInCourseLib";
+        public static string GetCommentListInCourseLib = @"/api/CourseLib/GetCommentListInCourseLib";
+        public static string GetCourseBasicForUpdate = @"/api/CourseLib/GetCourseBasicForUpdate";
+        public static string GetCourseInfo = @"/api/CourseLib/GetCourseInfo";
+        public static string GetCourseRecordInfo = @"/api/CourseLib/GetCourseRecordInfo";
+        public static string GetCourseSeriesInfo = @"/api/CourseLib/GetCourseSeriesInfo";
+        public static string GetCourseList = @"/api/CourseLib/GetCourseList";
+        public static string GetCourseRecordListInCourseLib = @"/api/CourseLib/GetCourseRecordListInCourseLib";
+        public static string GetFollowCourseList = @"/api/CourseLib/GetFollowCourseList";
+        public static string GetGradeListForSelect = @"/api/CourseLib/GetGradeListForSelect";
+        public static string GetHotCourseList = @"/api/CourseLib/GetHotCourseList";
+        public static string GetHotCourseSeriesList = @"/api/CourseLib/GetHotCourseSeriesList";
+        public static string GetIssueListForSelect = @"/api/CourseLib/GetIssueListForSelect";
+        public static string GetMyCollectCourseList = @"/api/CourseLib/GetMyCollectCourseList";
+        public static string GetMyCollectCourseNum = @"/api/CourseLib/GetMyCollectCourseNum";
+        public static string GetMyCourseCommentList = @"/api/CourseLib/GetMyCourseCommentList";
+        public static string GetMyCourseList = @"/api/CourseLib/GetMyCourseList";
+        public static string GetMyCourseNum = @"/api/CourseLib/GetMyCourseNum";
+        public static string GetMyCourseRecordList = @"/api/CourseLib/GetMyCourseRecordList";
+        public static string GetMyCourseViewList = @"/api/CourseLib/GetMyCourseViewList";
+        public static string GetMyFollowList = @"/api/CourseLib/GetMyFollowList";
+        public static string GetPageCourseList = @"/api/CourseLib/GetPageCourseList";
+        public static string GetPageInfo = @"/api/CourseLib/GetPageInfo";
+        public static string GetRecommendFollowList = @"/api/CourseLib/GetRecommendFollowList";
+        public static string GetSchoolCourseCount = @"/api/CourseLib/GetSchoolCourseCount";
+        public static string GetSchoolCourseList = @"/api/CourseLib/GetSchoolCourseList";
+        public static string GetSchoolCourseRecommendList = @"/api/CourseLib/GetSchoolCourseRecommendList";
+        public static string GetSchoolSeriesListForSelect = @"/api/CourseLib/GetSchoolSeriesListForSelect";
+        public static string GetSearchCourseList = @"/api/CourseLib/GetSearchCourseList";
+        public static string GetSearchResult = @"/api/CourseLib/GetSearchResult";
+        public static string GetSimilarTagList = @"/api/CourseLib/GetSimilarTagList";
+        public static string GetStudioSeriesList = @"/api/CourseLib/GetStudioSeriesList";
+        public static string GetSubjectListForSelect = @"/api/CourseLib/GetSubjectListForSelect";
+        public static string GetTagList = @"/api/CourseLib/GetTagList";
+        public static string GetTeacherContributionList = @"/api/CourseLib/GetTeacherContributionList";
+        public static string GetWeekCourseList = @"/api/CourseLib/GetWeekCourseList";
+        public static string UpdateCourseBasicInfo = @"/api/CourseLib/UpdateCourseBasicInfo";
+        public static string UpdateTeachPlan = @"/api/CourseLib/UpdateTeachPlan";
+
+        /// <summary>
+        /// Teaching plan / week timetable (TeachPlan plug-in).
+        /// </summary>
+        public static string AddActivity = @"/api/TeachPlan/AddActivity";
+        public static string AddComment = @"/api/TeachPlan/AddComment";
+        public static string AddTeachNote = @"/api/TeachPlan/AddTeachNote";
+        public static string AddTeachWeek = @"/api/TeachPlan/AddTeachWeek";
+        public static string DelActivity = @"/api/TeachPlan/DelActivity";
+        public static string DelComment = @"/api/TeachPlan/DelComment";
+        public static string DelTeachNote = @"/api/TeachPlan/DelTeachNote";
+        public static string GetActivityForUpdate = @"/api/TeachPlan/GetActivityForUpdate";
+        public static string GetActivityInfo = @"/api/TeachPlan/GetActivityInfo";
+        public static string GetActivityList = @"/api/TeachPlan/GetActivityList";
+        public static string GetActivityListForSelect = @"/api/TeachPlan/GetActivityListForSelect";
+        public static string GetAppraiseStudentList = @"/api/TeachPlan/GetAppraiseStudentList";
+        public static string GetCommentList = @"/api/TeachPlan/GetCommentList";
+        public static string GetCommentNum = @"/api/TeachPlan/GetCommentNum";
+        public static string GetGuideListForSelect = @"/api/TeachPlan/GetGuideListForSelect";
+        public static string GetHomeTaskStudentList = @"/api/TeachPlan/GetHomeTaskStudentList";
+        public static string GetLastestCommentList = @"/api/TeachPlan/GetLastestCommentList";
+        public static string GetRecordList = @"/api/TeachPlan/GetRecordList";
+        public static string GetTargetStatusList = @"/api/TeachPlan/GetTargetStatusList";
+        public static string GetTeachThemeInfo = @"/api/TeachPlan/GetTeachThemeInfo";
+        public static string GetTeachWeekInfo = @"/api/TeachPlan/GetTeachWeekInfo";
+        public static string UpdateActivity = @"/api/TeachPlan/UpdateActivity";
+        public static string UpdateActivityTime = @"/api/TeachPlan/UpdateActivityTime";
+        public static string UpdateTargetStatus = @"/api/TeachPlan/UpdateTargetStatus";
+        public static string UpdateTeachNote = @"/api/TeachPlan/UpdateTeachNote";
         
     }
 }

@@ -1,8 +1,13 @@
+using Growing.AuthorwareCore.Helpers;
 using Growing.AuthorwareCore.Models;
 using System;
+using System.Diagnostics;
 using System.Reflection;
 using System.IO;
+using System.Text;
+using System.Threading;
 using System.Windows;
+using System.Windows.Interop;
 using System.Windows.Threading;
 
 namespace Growing.AuthorwareCore
@@ -26,6 +31,52 @@ namespace Growing.AuthorwareCore
         /// 用户类型
         /// </summary>
         public static UserTypes UserType = UserTypes.在成长;
+        /// <summary>
+        /// 当前教师id (set by the login)
+        /// </summary>
+        public static string TeacherId = string.Empty;
+        /// <summary>
+        /// 当前教师姓名
+        /// </summary>
+        public static string TeacherName = string.Empty;
+        /// <summary>
+        /// 当前教师头像
+        /// </summary>
+        public static string TeacherPhoto = string.Empty;
+        /// <summary>
+        /// 是否已登录
+        /// </summary>
+        public static bool IsLogin = false;
+        /// <summary>
+        /// 当前班级
+        /// </summary>
+        public static TeacherClassModel CurrentClass = null;
+        /// <summary>
+        /// 当前学期
+        /// </summary>
+        public static SemesterModel CurrentSemester = null;
+        #endregion
+
+        #region 平台相关
+        /// <summary>
+        /// 平台名称 (auto-start value name, cache sub-folder)
+        /// </summary>
+        public static string PlatName = "ClassPlat";
+        /// <summary>
+        /// 分页时每页的数量
+        /// </summary>
+        public static int OnePageCount = 20;
+        /// <summary>
+        /// 共享的取消令牌源: pages cancel it when they unload; ResetCancellationTokenSource gives a fresh one.
+        /// </summary>
+        public static CancellationTokenSource CancellationToken = new CancellationTokenSource();
+        /// <summary>
+        /// 重置取消令牌源
+        /// </summary>
+        public static void ResetCancellationTokenSource()
+        {
+            CancellationToken = new CancellationTokenSource();
+        }
         #endregion
 
         #region 课件操作相关属性
@@ -88,6 +139,53 @@ namespace Growing.AuthorwareCore
                 return path;
             }
         }
+        /// <summary>
+        /// 用户选择的缓存根目录 (saved per user in the ini); ResetCacheRootPath applies it.
+        /// </summary>
+        public static string CacheRootPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+        /// <summary>
+        /// 平台数据目录: &lt;CacheRootPath&gt;\&lt;PlatName&gt;
+        /// </summary>
+        public static string PlatDataDirectory
+        {
+            get { return Path.Combine(CacheRootPath, PlatName); }
+        }
+        /// <summary>
+        /// 待上传数据目录
+        /// </summary>
+        public static string UploadDataDirectory
+        {
+            get { return Path.Combine(PlatDataDirectory, "UploadData"); }
+        }
+        /// <summary>
+        /// 离线课件目录
+        /// </summary>
+        public static string OfflineCoursewareDirectory
+        {
+            get { return Path.Combine(PlatDataDirectory, "OfflineCourseware"); }
+        }
+        /// <summary>
+        /// 用户信息ini文件 (fixed under the application data folder, since it holds CacheRootPath itself)
+        /// </summary>
+        public static string AppUserInfoIniFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), PlatName, "UserInfo.ini");
+        /// <summary>
+        /// 应用新的缓存根目录: the caches (CacheDirectory) follow it and its data folders are created.
+        /// </summary>
+        public static void ResetCacheRootPath()
+        {
+            if (string.IsNullOrWhiteSpace(CacheRootPath))
+                CacheRootPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            CacheDirectory = CacheRootPath;
+            try
+            {
+                Directory.CreateDirectory(UploadDataDirectory);
+                Directory.CreateDirectory(OfflineCoursewareDirectory);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error(ex);
+            }
+        }
         #endregion
 
         #region 软件API地址相关
@@ -135,6 +233,11 @@ namespace Growing.AuthorwareCore
         public static string ImageFilter = @"图片文件(*.jpg;*.png;*.bmp;*.jpeg)|*.jpg;*.png;*.bmp;*.jpeg";
 
         /// <summary>
+        /// 滤镜 只允许视频类文件
+        /// </summary>
+        public static string VideoFilter = @"视频文件(*.mp4;*.avi;*.wmv;*.mov;*.flv;*.mkv)|*.mp4;*.avi;*.wmv;*.mov;*.flv;*.mkv";
+
+        /// <summary>
         /// Defaults to true.
         /// </summary>
         public static bool IsOpenSelf=true;
@@ -150,6 +253,116 @@ namespace Growing.AuthorwareCore
         /// 默认的是否隐藏windows任务栏
         /// </summary>
         public static bool IsShowTaskBar = false;
+
+        /// <summary>
+        /// 课件编辑/上课程序 (Growing.AuthorwareCenter.exe beside the running exe)
+        /// </summary>
+        public static string AuthorwareExeName = "Growing.AuthorwareCenter.exe";
+
+        /// <summary>
+        /// 启动课件编辑器/上课程序 (Growing.AuthorwareCenter.exe in the folder of the running exe) as
+        /// its own process. type: 0 edit a cloud courseware, 1 start a lesson (player), 2 new courseware
+        /// (coursewareId "0"). The command line is, every argument quoted:
+        /// <code>
+        /// Growing.AuthorwareCenter.exe &lt;type&gt; &lt;coursewareId&gt; &lt;hostWindowHandle&gt; &lt;processName&gt; &lt;teacherId&gt;
+        ///     &lt;userAccount&gt; &lt;schoolId&gt; &lt;classId&gt; &lt;cacheDir&gt; &lt;softApiWebSite&gt; &lt;token&gt; [&lt;arg&gt;]
+        /// </code>
+        /// hostWindowHandle: decimal HWND of the host's main window (Application.Current.MainWindow,
+        /// else owner), for Win32Helper.HostWindowHandle (WM_COPYDATA replies); processName: the host
+        /// process name (ConfigBase.OpenProgressName); teacherId: TeacherId; userAccount: UserAccount;
+        /// schoolId/classId: CurrentClass (else SchoolId/ClassId); cacheDir: CacheDirectory;
+        /// softApiWebSite: SoftAPIWebSite; token: APIHelper.JwtToken; arg: arg.ToString(), only when arg is not null.
+        /// Empty values are passed as "".
+        /// </summary>
+        /// <param name="type">0 编辑, 1 上课, 2 新建</param>
+        /// <param name="coursewareId">课件id ("0" for a new one)</param>
+        /// <param name="owner">调用窗口</param>
+        /// <param name="arg">附加参数</param>
+        public static void StartAuthorware(int type, string coursewareId, Window owner, object arg = null)
+        {
+            try
+            {
+                var exePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AuthorwareExeName);
+                if (!File.Exists(exePath))
+                {
+                    LogHelper.Error(new FileNotFoundException("课件程序不存在", exePath));
+                    return;
+                }
+                Window host = (Application.Current != null ? Application.Current.MainWindow : null) ?? owner;
+                IntPtr hwnd = host != null ? new WindowInteropHelper(host).Handle : IntPtr.Zero;
+                var info = new ProcessStartInfo(exePath, BuildAuthorwareArguments(type, coursewareId, hwnd, arg))
+                {
+                    UseShellExecute = false,
+                    WorkingDirectory = Path.GetDirectoryName(exePath)
+                };
+                Process.Start(info);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error(ex);
+            }
+        }
+
+        /// <summary>
+        /// The argument string of StartAuthorware (see there).
+        /// </summary>
+        public static string BuildAuthorwareArguments(int type, string coursewareId, IntPtr hostWindowHandle, object arg = null)
+        {
+            var args = new[]
+            {
+                type.ToString(),
+                coursewareId,
+                hostWindowHandle.ToInt64().ToString(),
+                Process.GetCurrentProcess().ProcessName,
+                TeacherId,
+                UserAccount,
+                CurrentClass != null ? CurrentClass.SchoolId : SchoolId,
+                CurrentClass != null ? CurrentClass.ClassId : ClassId,
+                CacheDirectory,
+                SoftAPIWebSite,
+                APIHelper.JwtToken
+            };
+            var sb = new StringBuilder();
+            foreach (var a in args)
+            {
+                sb.Append(QuoteArgument(a)).Append(' ');
+            }
+            if (arg != null)
+                sb.Append(QuoteArgument(arg.ToString()));
+            return sb.ToString().TrimEnd();
+        }
+
+        /// <summary>
+        /// Quotes one argument for the Windows command-line rules (CommandLineToArgvW): backslashes
+        /// before a quote or at the end are doubled, quotes are escaped.
+        /// </summary>
+        private static string QuoteArgument(string value)
+        {
+            value = value ?? string.Empty;
+            var sb = new StringBuilder("\"");
+            int backslashes = 0;
+            foreach (char c in value)
+            {
+                if (c == '\\')
+                {
+                    backslashes++;
+                    continue;
+                }
+                if (c == '"')
+                {
+                    sb.Append('\\', backslashes * 2 + 1);
+                }
+                else
+                {
+                    sb.Append('\\', backslashes);
+                }
+                backslashes = 0;
+                sb.Append(c);
+            }
+            sb.Append('\\', backslashes * 2);
+            sb.Append('"');
+            return sb.ToString();
+        }
 
         /// <summary>
         /// 刷新应用程序界面

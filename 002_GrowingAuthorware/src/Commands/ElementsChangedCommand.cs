@@ -11,7 +11,7 @@ namespace Growing.Authorware.Commands
         private Slide slide;
         private Element added;
         private Element removed;
-        public ElementsChangedCommand(Slide slide, Element added, Element removed)
+        public ElementsChangedCommand(Slide slide, Element added, Element removed = null)
         {
             this.slide = slide;
             this.added = added;

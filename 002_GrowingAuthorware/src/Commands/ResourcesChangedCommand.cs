@@ -11,7 +11,7 @@ namespace Growing.Authorware.Commands
         private Slide slide;
         private ResourceModel added;
         private ResourceModel removed;
-        public ResourcesChangedCommand(Slide slide,ResourceModel added, ResourceModel removed)
+        public ResourcesChangedCommand(Slide slide,ResourceModel added, ResourceModel removed = null)
         {
             this.slide = slide;
             this.added = added;

@@ -52,6 +52,7 @@ namespace Growing.Authorware.Controls
             // Reset first, so an early return below never reports entries left over from a
             // previous drag.
             args = new List<ChangedArgsModel>();
+            part = null;
             el = this.DataContext as Element;
             // Read-only, locked or masked elements do not start a drag, and part is not looked up.
             if (el == null || el.IsReadOnly || el.IsLocked || el.ShowMaskLayer)

@@ -32,6 +32,7 @@ namespace Growing.Authorware.Controls
         private void ResizeThumb_DragStarted(object sender, DragStartedEventArgs e)
         {
             args = new List<ChangedArgsModel>();
+            slide = null;
             element = this.DataContext as Element;
             // Locked, read-only or masked elements do not start a resize, and no adorners are
             // added.

@@ -63,10 +63,11 @@ namespace Growing.Authorware.Controls
         private void RotateThumb_DragStarted(object sender, DragStartedEventArgs e)
         {
             args = new List<ChangedArgsModel>();
+            slide = null;
             element = this.DataContext as Element;
 
             //判断是否被锁定,只读,遮罩
-            if (element.IsReadOnly || element.IsLocked || element.ShowMaskLayer)
+            if (element == null || element.IsReadOnly || element.IsLocked || element.ShowMaskLayer)
             {
                 return;
             }

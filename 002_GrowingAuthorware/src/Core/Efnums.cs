@@ -7,7 +7,9 @@ namespace Growing.Authorware.Core
     public enum BrushTypes
     {
         ImageBrush,
-        SolidColorBrush
+        SolidColorBrush,
+        // Name used by the editor (004); same value as ImageBrush.
+        Image = ImageBrush
     }
 
     public enum DragObjectType
@@ -15,7 +17,17 @@ namespace Growing.Authorware.Core
         ShapeElement,
         ImageElement,
         Resource,
-        RichTextElement
+        RichTextElement,
+        // Local file dropped on the player; kept apart from Resource, which the player uses for
+        // library materials.
+        FileFromLocal,
+        // Names used by the editor (004) for the members above.
+        Shape = ShapeElement,
+        Material = ImageElement,
+        缩略图 = ImageElement,
+        File = Resource,
+        列表 = Resource,
+        Text = RichTextElement
     }
     public enum ElementTypes
     {
@@ -23,7 +35,9 @@ namespace Growing.Authorware.Core
         Material,
         Group,
         Resource,
-        Text
+        Text,
+        // Name used by the editor (004) for picture resources; same stored number as Resource.
+        Picture = Resource
     }
 
     public enum FileTypes
@@ -45,7 +59,13 @@ namespace Growing.Authorware.Core
 
         BrushInk,
 
-        NiteWriterInk
+        NiteWriterInk,
+        // Names used by the editor and player (004) for the members above.
+        Pencil = PencilInk,
+        Pen = PencilInk,
+        Brush = BrushInk,
+        Oil = NiteWriterInk,
+        Oils = NiteWriterInk
     }
 
     public enum PresentationMode
@@ -56,7 +76,15 @@ namespace Growing.Authorware.Core
 
         Ink,
 
-        Erase
+        Erase,
+        // Names used by the editor and player (004) for the members above.
+        Nothing = Normal,
+        View = Normal,
+        Browser = Normal,
+        Interactive = ReadOnly,
+        Writing = Ink,
+        Eraser = Erase,
+        Erasing = Erase
     }
 
     public enum ResourceTypes
@@ -67,7 +95,13 @@ namespace Growing.Authorware.Core
 
         Audio,
 
-        Picture
+        Picture,
+        // Names used by the editor and player (004) for the members above.
+        Image = Picture,
+        图片 = Picture,
+        Music = Audio,
+        音频 = Audio,
+        视频 = Video
     }
     public enum ShapeTypes
     {
@@ -108,7 +142,13 @@ namespace Growing.Authorware.Core
     {
         Local,
 
-        System
+        System,
+        // Names used by the editor (004): files the user brings need uploading, downloaded ones
+        // come from the server.
+        本地文件 = Local,
+        Update = Local,
+        FromNet = System,
+        Image = System
     }
 
 }

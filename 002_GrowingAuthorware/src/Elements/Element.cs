@@ -23,8 +23,7 @@ namespace Growing.Authorware.Elements
     {
         /// <summary>
         /// Pending nudge records: each arrow key-down adds one entry per unlocked selected element,
-        /// and key-up fills in NewValue and hands the list to the slide. Nothing here clears the
-        /// list, so it holds every nudge made through this element.
+        /// and key-up fills in NewValue, hands the list to the slide and starts a new one.
         /// </summary>
         private List<ChangedArgsModel> args = new List<ChangedArgsModel>();
         public static readonly DependencyProperty BackgroundBrushProperty;
@@ -181,6 +180,7 @@ namespace Growing.Authorware.Elements
                 // Same rule as in OnKeyDown: the parent must be a SlidePart, or this call throws.
                 SlidePart parent = VisualTreeHelper.GetParent(this) as SlidePart;
                 parent.OnElementMoved(this, this.args);
+                this.args = new List<ChangedArgsModel>();
                 e.Handled = true;
             }
             base.OnKeyUp(e);

@@ -651,8 +651,8 @@ namespace Growing.Authorware.Helpers
             ElementTypes ek = (ElementTypes)int.Parse(itemXML.Element("ElementType").Value);
             switch (ek)
             {
-                // ElementTypes.None is the value written for shapes.
-                case ElementTypes.None:
+                // Shapes are written as 0, ElementTypes.Shape.
+                case ElementTypes.Shape:
                     element = DeserializeShapeElement(itemXML, id, width, height);
                     break;
                 case ElementTypes.Text:

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using Growing.Authorware.Core;
-using Growing.AuthorwareCore.Log;
 using Growing.AuthorwareCore.Helpers;
 using System.Windows.Media;
 

@@ -20,7 +20,6 @@ using Growing.Authorware.Helpers;
 using Growing.Authorware.Core;
 using Growing.AuthorwareCore.Helpers;
 using System.Windows.Input;
-using Growing.Authorware.UserFileConstants;
 using Growing.Authorware.Controls;
 
 namespace Growing.Authorware.Slides
@@ -101,7 +100,7 @@ namespace Growing.Authorware.Slides
 
         public ImageSource SlideCoverImage
         {
-            get { return (BitmapImage)GetValue(SlideCoverImageProperty); }
+            get { return (ImageSource)GetValue(SlideCoverImageProperty); }
             set { SetValue(SlideCoverImageProperty, value); }
         }
         public static readonly DependencyProperty SlideCoverImageProperty =

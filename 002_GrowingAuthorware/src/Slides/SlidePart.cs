@@ -10,7 +10,6 @@ using Growing.Authorware.Adorners;
 using Growing.Authorware.Commands;
 using Growing.Authorware.Core;
 using Growing.Authorware.Elements;
-using Growing.AuthorwareCore.Log;
 using Growing.Authorware.Models;
 
 namespace Growing.Authorware.Slides
@@ -170,11 +169,29 @@ namespace Growing.Authorware.Slides
             }
         }
 
+        private static ResourceDictionary contextMenus;
+
+        /// <summary>
+        /// The host window's menu under the key, else this assembly's own (Themes/ContextMenus.xaml).
+        /// The menus bind their commands through Tag to the window's view model; Tag is set afresh
+        /// so every command, and its enabled state, is read again when the menu opens.
+        /// </summary>
+        private ContextMenu GetContextMenu(string key)
+        {
+            Window window = Window.GetWindow(this);
+            if (contextMenus == null)
+            {
+                contextMenus = new ResourceDictionary { Source = new Uri("/Growing.Authorware;component/Themes/ContextMenus.xaml", UriKind.Relative) };
+            }
+            ContextMenu ctxmenu = (window.Resources[key] ?? contextMenus[key]) as ContextMenu;
+            ctxmenu.Tag = null;
+            ctxmenu.Tag = window.DataContext;
+            return ctxmenu;
+        }
+
         private void ShowSlidePartContextMenu()
         {
-            // Assumes the host window defines this resource; without it, the cast result is null
-            // and the next line throws.
-            ContextMenu ctxmenu = Window.GetWindow(this).Resources["SlidePartContextMenu"] as ContextMenu;
+            ContextMenu ctxmenu = GetContextMenu("SlidePartContextMenu");
             ctxmenu.DataContext = this;
             ctxmenu.Placement = System.Windows.Controls.Primitives.PlacementMode.MousePoint;
             ctxmenu.PlacementTarget = this;
@@ -192,7 +209,7 @@ namespace Growing.Authorware.Slides
             {
                 return;
             }
-            ContextMenu ctxmenu = Window.GetWindow(this).Resources["ElementContextMenu"] as ContextMenu;
+            ContextMenu ctxmenu = GetContextMenu("ElementContextMenu");
             ctxmenu.DataContext = el;
             ctxmenu.Placement = System.Windows.Controls.Primitives.PlacementMode.MousePoint;
             ctxmenu.PlacementTarget = this;
@@ -485,9 +502,8 @@ namespace Growing.Authorware.Slides
                 element.InvalidateMeasure();
             }
 
-            // Scale is a factor where 1 means no change, so this check holds for almost every
-            // delta and sets isSizeChanged even when the size is unchanged.
-            if (deltaManipulation.Scale.X != 0 || deltaManipulation.Scale.Y != 0)
+            // Scale is a factor where 1 means no change.
+            if (deltaManipulation.Scale.X != 1 || deltaManipulation.Scale.Y != 1)
             {
                 isSizeChanged = true;
                 ConstrainChangeSize(element, deltaManipulation.Scale.X, deltaManipulation.Scale.Y);

@@ -74,7 +74,7 @@ namespace Growing.AuthorwareCore.Helpers
         /// <param name="apiMethod">API方法路径</param>
         /// <param name="parameters">参数集合</param>
         /// <returns>返回的JSON数据</returns>
-        public static string GetCache(string apiWebSite, string apiMethod, Dictionary<string, string> parameters)
+        public static string GetCache(string apiWebSite, string apiMethod, Dictionary<string, string> parameters = null)
         {
             try
             {
@@ -108,7 +108,7 @@ namespace Growing.AuthorwareCore.Helpers
         /// <param name="apiMethod">API方法路径</param>
         /// <param name="parameters">参数集合</param>
         /// <returns>返回的Http响应模型</returns>
-        public static object Get(string apiWebSite, string apiMethod, Dictionary<string, string> parameters)
+        public static object Get(string apiWebSite, string apiMethod, Dictionary<string, string> parameters = null)
         {
             try
             {
@@ -144,8 +144,9 @@ namespace Growing.AuthorwareCore.Helpers
         /// <param name="apiMethod">API方法路径</param>
         /// <param name="parameters">参数集合</param>
         /// <param name="isCache">是否缓存网络数据</param>
+        /// <param name="isJWT">是否发送令牌(auth)</param>
         /// <returns>返回的Http响应模型</returns>
-        public static object Get(string apiWebSite, string apiMethod, Dictionary<string, string> parameters, bool isCache)
+        public static object Get(string apiWebSite, string apiMethod, Dictionary<string, string> parameters, bool isCache, bool isJWT = false)
         {
             try
             {
@@ -156,7 +157,7 @@ namespace Growing.AuthorwareCore.Helpers
                     url = string.Format("{0}?{1}", url, args);
                 }
                 var requestUrl = url;
-                var response = CreateGetHttpResponse(requestUrl, false);
+                var response = CreateGetHttpResponse(requestUrl, isJWT);
                 if (isCache)  //本地静态文件保存访问请求的数据
                 {
                     var cacheFileName = string.Format(@"{0}\{1}", MD5EncryptHelper.GetMD5HashFromStr(apiMethod),
@@ -282,9 +283,9 @@ namespace Growing.AuthorwareCore.Helpers
         /// <param name="apiMethod">API方法路径</param>
         /// <param name="chunk"></param>
         /// <param name="parameters"></param>
-        /// <param name="saveName"></param>
+        /// <param name="saveName">文件名 (object, so that Post(url, method, null, parameters, null) binds to the JSON Post)</param>
         /// <returns></returns>
-        public static object Post(string apiWebSite, string apiMethod, byte[] chunk, Dictionary<string, string> parameters, string saveName)
+        public static object Post(string apiWebSite, string apiMethod, byte[] chunk, Dictionary<string, string> parameters, object saveName)
         {
             try
             {
@@ -294,7 +295,7 @@ namespace Growing.AuthorwareCore.Helpers
                 {
                     url = string.Format("{0}?{1}", url, args);
                 }
-                var response = CreatePostHttpResponse(url, chunk, saveName, true);
+                var response = CreatePostHttpResponse(url, chunk, Convert.ToString(saveName), true);
 
                 if (response != null && response.ResponseStatus == (int)HttpResponseStatus.Success)
                 {
@@ -313,6 +314,31 @@ namespace Growing.AuthorwareCore.Helpers
                 LogHelper.Error(ex);
                 return null;
             }
+        }
+
+        /// <summary>
+        /// 带令牌(auth: JwtToken)访问API (GET)
+        /// </summary>
+        /// <param name="apiWebSite">API网站服务器</param>
+        /// <param name="apiMethod">API方法路径</param>
+        /// <param name="parameters">参数集合</param>
+        /// <returns>返回的Data; null on an error status or a failed call</returns>
+        public static object GetWithJWT(string apiWebSite, string apiMethod, Dictionary<string, string> parameters = null)
+        {
+            return Get(apiWebSite, apiMethod, parameters);
+        }
+
+        /// <summary>
+        /// 带令牌(auth: JwtToken)访问API (POST JSON)
+        /// </summary>
+        /// <param name="apiWebSite">API网站服务器</param>
+        /// <param name="apiMethod">API方法路径</param>
+        /// <param name="jsonData">访问API的JSON数据</param>
+        /// <param name="parameters">参数集合</param>
+        /// <returns>返回的Data; null on an error status or a failed call</returns>
+        public static object PostWithJWT(string apiWebSite, string apiMethod, string jsonData, Dictionary<string, string> parameters = null)
+        {
+            return Post(apiWebSite, apiMethod, jsonData, parameters);
         }
 
         /// <summary>

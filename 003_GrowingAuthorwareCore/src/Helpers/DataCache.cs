@@ -83,6 +83,49 @@ namespace Growing.AuthorwareCore.Helpers
         }
 
         /// <summary>
+        /// 保存缓存数据到完整路径
+        /// </summary>
+        /// <param name="cacheFilePath">缓存文件完整路径</param>
+        /// <param name="cacheData">结果数据集</param>
+        /// <returns>缓存的文件名</returns>
+        public static string SaveCacheData(string cacheFilePath, string cacheData)
+        {
+            try
+            {
+                var dir = Path.GetDirectoryName(cacheFilePath);
+                if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
+                {
+                    Directory.CreateDirectory(dir);
+                }
+                File.WriteAllText(cacheFilePath, cacheData);
+                return cacheFilePath;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error(ex);
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// 读取完整路径的缓存数据
+        /// </summary>
+        /// <param name="cacheFilePath">缓存文件完整路径</param>
+        /// <returns>返回缓存数据的字符串</returns>
+        public static string ReadCacheData(string cacheFilePath)
+        {
+            try
+            {
+                return File.Exists(cacheFilePath) ? File.ReadAllText(cacheFilePath) : string.Empty;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error(ex);
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
         /// 删除缓存数据
         /// </summary>
         /// <param name="iCacheDataDirectory">缓存目录</param>

@@ -1,4 +1,3 @@
-using AForge;
 using AForge.Imaging;
 using AForge.Imaging.Filters;
 using System;

@@ -53,6 +53,37 @@ namespace Growing.AuthorwareCore.Models
         }
 
         /// <summary>
+        /// 通知资源路径
+        /// </summary>
+        public string PathNotice
+        {
+            get
+            {
+                return "/ChildPlat/Resource/Notice/";
+            }
+        }
+        /// <summary>
+        /// 班级相册照片路径
+        /// </summary>
+        public string PathAlbumPhoto
+        {
+            get
+            {
+                return "/ChildPlat/Album/Photo/";
+            }
+        }
+        /// <summary>
+        /// 班级相册视频路径
+        /// </summary>
+        public string PathAlbumVideo
+        {
+            get
+            {
+                return "/ChildPlat/Album/Video/";
+            }
+        }
+
+        /// <summary>
         /// Null when the reply contains no NewVersion object.
         /// </summary>
         [JsonProperty("NewVersion")]

@@ -1,7 +1,7 @@
 using GalaSoft.MvvmLight;
 using Newtonsoft.Json;
 
-namespace Growing.AuthorwareCenter.Models
+namespace Growing.AuthorwareCore.Models
 {
     /// <summary>
     /// Opt-in serialization: only members marked JsonProperty are written, so IsSelected stays a
