@@ -50,7 +50,7 @@ namespace Growing.AuthorwareCenter.Controls
             }
             Stretch stretch = (Stretch)e.NewValue;
 
-            growingImage.Stretch = stretch;
+            growingImage.PART_Image.Stretch = stretch;
         }
         #endregion
 

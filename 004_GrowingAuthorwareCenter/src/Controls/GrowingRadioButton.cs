@@ -115,7 +115,7 @@ namespace Growing.AuthorwareCenter.Controls
         /// </summary>
         public static readonly DependencyProperty SpaceMarginProperty =
             DependencyProperty.Register("SpaceMargin", typeof(Thickness), typeof(GrowingRadioButton),
-            new FrameworkPropertyMetadata(null));
+            new FrameworkPropertyMetadata(default(Thickness)));
 
         public Thickness SpaceMargin
         {
@@ -277,7 +277,7 @@ namespace Growing.AuthorwareCenter.Controls
         #region CornerRadius 可设置按钮的边缘弧度
         public static readonly DependencyProperty CornerRadiusProperty =
             DependencyProperty.Register("CornerRadius", typeof(CornerRadius), typeof(GrowingRadioButton),
-            new PropertyMetadata(null));
+            new PropertyMetadata(default(CornerRadius)));
 
         public CornerRadius CornerRadius
         {

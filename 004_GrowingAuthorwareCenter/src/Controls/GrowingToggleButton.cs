@@ -128,7 +128,7 @@ namespace Growing.AuthorwareCenter.Controls
         /// </summary>
         public static readonly DependencyProperty SpaceMarginProperty =
             DependencyProperty.Register("SpaceMargin", typeof(Thickness), typeof(GrowingToggleButton),
-            new FrameworkPropertyMetadata(null));
+            new FrameworkPropertyMetadata(default(Thickness)));
 
         public Thickness SpaceMargin
         {
@@ -284,7 +284,7 @@ namespace Growing.AuthorwareCenter.Controls
 
         public static readonly DependencyProperty CornerRadiusProperty =
             DependencyProperty.Register("CornerRadius", typeof(CornerRadius), typeof(GrowingToggleButton),
-            new PropertyMetadata(null));
+            new PropertyMetadata(default(CornerRadius)));
 
         public CornerRadius CornerRadius
         {

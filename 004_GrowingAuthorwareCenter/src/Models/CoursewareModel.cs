@@ -41,5 +41,10 @@ namespace Growing.AuthorwareCenter.Models
         /// Null until assigned; nothing here creates an empty list.
         /// </summary>
         public List<PageModel> PageList { get; set; }
+
+        /// <summary>
+        /// 课件作者id（课件库离线缓存写入课件包）
+        /// </summary>
+        public string AdderId { get; set; }
     }
 }

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Growing.AuthorwareCenter;
-using Growing.AuthorwareCenter.Properties;
 using Growing.AuthorwareCore;
 using Growing.AuthorwareCore.Helpers;
 using GalaSoft.MvvmLight;

@@ -1,5 +1,4 @@
 using Growing.Authorware.Core;
-using Growing.AuthorwareCore.Model;
 
 namespace Growing.AuthorwareCenter.Models
 {

@@ -4,7 +4,6 @@ using Growing.AuthorwareCenter.Models;
 using Growing.AuthorwareCore;
 using Growing.AuthorwareCore.Helpers;
 using Growing.AuthorwareCore.Models;
-using Growing.AuthorwareCore.Models.PresentationModels;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

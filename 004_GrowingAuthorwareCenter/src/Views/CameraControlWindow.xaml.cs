@@ -99,7 +99,7 @@ namespace Growing.AuthorwareCenter.Views
         /// </summary>
         private void videoSourcePlayer_NewFrame(object sender, ref Bitmap image)
         {
-            if (FilterType != FilterTypes.无)
+            if (FilterType != FilterTypes.正常)
             {
                 switch (FilterType)
                 {

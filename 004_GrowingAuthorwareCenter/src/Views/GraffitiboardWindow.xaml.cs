@@ -48,7 +48,7 @@ namespace Growing.AuthorwareCenter.Views
             }
         }
 
-        private StudentWindow studentWindow = null;
+        private GraffitiboardViews.StudentWindow studentWindow = null;
         private ImageListWindow imageListWindow = null;
 
         /// <summary>
@@ -560,7 +560,7 @@ namespace Growing.AuthorwareCenter.Views
             // open.
             if (null == studentWindow)
             {
-                studentWindow = new StudentWindow();
+                studentWindow = new GraffitiboardViews.StudentWindow();
                 studentWindow.Owner = this;
                 studentWindow.SelectedChanged += studentWindow_SelectedChanged;
                 studentWindow.Closed += StudentWindow_Closed;

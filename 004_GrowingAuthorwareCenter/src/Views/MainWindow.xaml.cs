@@ -26,7 +26,6 @@ using GalaSoft.MvvmLight;
 using Growing.AuthorwareCore;
 using Growing.AuthorwareCore.Helpers;
 using Growing.AuthorwareCore.Models;
-using Growing.AuthorwareCore.Paths;
 using Growing.AuthorwareCenter.Converts;
 
 namespace Growing.AuthorwareCenter.Views

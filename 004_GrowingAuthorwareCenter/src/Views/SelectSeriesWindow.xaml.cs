@@ -11,6 +11,7 @@ using Growing.AuthorwareCenter.Controls;
 using Growing.AuthorwareCenter.Models;
 using Growing.AuthorwareCore;
 using Growing.AuthorwareCore.Helpers;
+using Growing.AuthorwareCore.Models;
 
 namespace Growing.AuthorwareCenter.Views
 {
@@ -86,7 +87,7 @@ namespace Growing.AuthorwareCenter.Views
 
             if (cbAuthor.SelectedItem == null)
             {
-                GrowingMessageBox.Show("请选择工作室/幼儿园");
+                GrowingMessageBox.Show(this, "请选择工作室/幼儿园");
                 return;
             }
             var author = cbAuthor.SelectedItem as DicModel;

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Growing.Authorware.Editor;
 using Growing.AuthorwareCenter.ViewModels;
-using Growing.AuthorwareCenter.Managers;
 
 namespace Growing.AuthorwareCenter.Views
 {

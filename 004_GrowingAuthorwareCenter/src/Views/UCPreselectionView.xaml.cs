@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using Growing.AuthorwareCenter.Service;
 using Growing.AuthorwareCenter.Controls;
 using Growing.AuthorwareCenter;
 using Growing.AuthorwareCenter.Models;

@@ -1,5 +1,5 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Helpers;
 using EJiang.CustomControlLibrary;
 using EJiang.SharePluginLibrary.Views;
 using Growing.MeetingLivePlugin.Models;
@@ -25,7 +25,7 @@ namespace Growing.MeetingLivePlugin.ViewModels
         private UCMeetingInfo ucMeetingInfo;
         private EJiang.SharePluginLibrary.Views.ModuleTemplateWindow meetingInfoWindow;
         private EJiangSprocketProgressBar ejiangProgressBar;
-        private FullScreenLivePlayerWindow fullScreenVideoPlayerWindow;
+        private Growing.AuthorwareCenter.VideoPlayerWindow fullScreenVideoPlayerWindow;
         private Border bdContainer;
         private Grid gridTime;
         private Grid gridNoSupport;
@@ -144,17 +144,18 @@ namespace Growing.MeetingLivePlugin.ViewModels
                 {
                     // Each replay overwrites this field, so the resize and drag handlers follow
                     // only the most recent player.
-                    fullScreenVideoPlayerWindow = new FullScreenLivePlayerWindow();
+                    fullScreenVideoPlayerWindow = new Growing.AuthorwareCenter.VideoPlayerWindow();
                     fullScreenVideoPlayerWindow.Closed += (sender, e) => { meetingInfoWindow.Activate(); };
                     fullScreenVideoPlayerWindow.Owner = meetingInfoWindow;
                     // Left and Top are screen coordinates. The fixed 80/110 must match the values
                     // in meetingInfoWindow_DragMoving.
                     fullScreenVideoPlayerWindow.Width = bdContainer.ActualWidth;
                     fullScreenVideoPlayerWindow.Height = bdContainer.ActualHeight;
+                    fullScreenVideoPlayerWindow.WindowStartupLocation = WindowStartupLocation.Manual;
                     fullScreenVideoPlayerWindow.Left = 80;
                     fullScreenVideoPlayerWindow.Top = 110;
                     fullScreenVideoPlayerWindow.Show();
-                    fullScreenVideoPlayerWindow.PlayVideo(meetingInfo.ReplyVideoUrl);
+                    fullScreenVideoPlayerWindow.Play(meetingInfo.MeetingName, meetingInfo.ReplyVideoUrl);
                 });
             }
         }

@@ -1,5 +1,5 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Helpers;
 using EJiang.CustomControlLibrary;
 using EJiang.SharePluginLibrary.Views;
 using Growing.MeetingLivePlugin.Models;
@@ -33,7 +33,7 @@ namespace Growing.MeetingLivePlugin.ViewModels
         private int startNum = 1;
         private int onePageNum = 30;
         private EJiangSprocketProgressBar ejiangProgressBar;
-        private ObservableCollection<MeetingListModel> meetingList;
+        private ObservableCollection<MeetingListModel> meetingList = new ObservableCollection<MeetingListModel>();
 
         #region 属性
         public ObservableCollection<MeetingListModel> MeetingList

@@ -1,4 +1,4 @@
-using EJiang.CoreLibrary.Models;
+using Growing.AuthorwareCore.Models;
 using GalaSoft.MvvmLight;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.Models;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Models;
 using Quabetor.TeachPlanPlugin.Models;
 using Quabetor.TeachPlanPlugin.Views;
 using System;
@@ -166,12 +166,12 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                 {
                     if (string.IsNullOrWhiteSpace(NoteTitle))
                     {
-                        EJiang.CustomControlLibrary.EJiangMessageBox.Show(App.Current.Resources["InputNoteTitle"].ToString() + "！");
+                        EJiang.CustomControlLibrary.EJiangMessageBox.Show(Application.Current.Resources["InputNoteTitle"].ToString() + "！");
                         return;
                     }
                     if (string.IsNullOrWhiteSpace(NoteContent))
                     {
-                        EJiang.CustomControlLibrary.EJiangMessageBox.Show(App.Current.Resources["InputNoteContent"].ToString() + "！");
+                        EJiang.CustomControlLibrary.EJiangMessageBox.Show(Application.Current.Resources["InputNoteContent"].ToString() + "！");
                         return;
                     }
                     // The date list is only required when the control is in whole-week mode;
@@ -199,8 +199,8 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                             TargetStatusList = TargetStatusList.ToList(),
                             ActivityDate = ucAddNote.IsWholeWeek ? DateTime.Parse(SelectedTime.Id) : ucAddNote.ActivityDate
                         };
-                        result = EJiang.CoreLibrary.PublicLib.APIHelper.PostWithJWT(EJiang.CoreLibrary.CoreBase.ConfigBase.SoftConfigInfo.ApiUrl
-                            , EJiang.CoreLibrary.CoreBase.APIMethod.AddTeachNote, EJiang.CoreLibrary.PublicLib.JsonHelper.ToJson(addModel));
+                        result = Growing.AuthorwareCore.Helpers.APIHelper.PostWithJWT(Growing.AuthorwareCore.ConfigBase.SoftConfigInfo.ApiUrl
+                            , Growing.AuthorwareCore.APIMethod.AddTeachNote, Growing.AuthorwareCore.Helpers.JsonHelper.ToJson(addModel));
                         // This model is built from the values just sent, not from the server
                         // reply. It is passed back to the caller only when the save succeeds.
                         model = new TeachNoteModel()
@@ -226,8 +226,8 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                             TargetStatusList = TargetStatusList.ToList(),
                             ActivityDate = ucAddNote.IsWholeWeek ? DateTime.Parse(SelectedTime.Id) : ucAddNote.ActivityDate
                         };
-                        result = EJiang.CoreLibrary.PublicLib.APIHelper.PostWithJWT(EJiang.CoreLibrary.CoreBase.ConfigBase.SoftConfigInfo.ApiUrl
-                            , EJiang.CoreLibrary.CoreBase.APIMethod.UpdateTeachNote, EJiang.CoreLibrary.PublicLib.JsonHelper.ToJson(updateModel));
+                        result = Growing.AuthorwareCore.Helpers.APIHelper.PostWithJWT(Growing.AuthorwareCore.ConfigBase.SoftConfigInfo.ApiUrl
+                            , Growing.AuthorwareCore.APIMethod.UpdateTeachNote, Growing.AuthorwareCore.Helpers.JsonHelper.ToJson(updateModel));
                         // An update sends back only the edited fields, so this model leaves class,
                         // teacher, date added and comment count at their defaults.
                         model = new TeachNoteModel()
@@ -252,7 +252,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                     }
                     else
                     {
-                        EJiang.CustomControlLibrary.EJiangMessageBox.Show(App.Current.Resources["SaveError"].ToString() + "！");
+                        EJiang.CustomControlLibrary.EJiangMessageBox.Show(Application.Current.Resources["SaveError"].ToString() + "！");
                     }
                 });
             }
@@ -270,7 +270,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                     TargetStatusModel model = (TargetStatusModel)x;
                     UCSelectStudent uc = new UCSelectStudent(model.ComplatedStudentList);
                     EJiang.SharePluginLibrary.Views.TemplateView.ChildTemplateWindow temolateWindow = new EJiang.SharePluginLibrary.Views.TemplateView.ChildTemplateWindow(
-                    uc, App.Current.Resources["StudentInfoList"].ToString());
+                    uc, Application.Current.Resources["StudentInfoList"].ToString());
                     temolateWindow.Owner = Window.GetWindow(ucAddNote);
                     temolateWindow.Show();
                     // The handler is attached after Show. The window closes whichever way the
@@ -305,10 +305,10 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             // For a new note NoteId is empty or null, and it is still sent as teachNoteId.
             parameters.Add("teachNoteId", ucAddNote.NoteId);
             parameters.Add("activityId", ucAddNote.ActivityId);
-            object result = EJiang.CoreLibrary.PublicLib.APIHelper.GetWithJWT(EJiang.CoreLibrary.CoreBase.ConfigBase.SoftConfigInfo.ApiUrl, EJiang.CoreLibrary.CoreBase.APIMethod.GetTargetStatusList, parameters);
+            object result = Growing.AuthorwareCore.Helpers.APIHelper.GetWithJWT(Growing.AuthorwareCore.ConfigBase.SoftConfigInfo.ApiUrl, Growing.AuthorwareCore.APIMethod.GetTargetStatusList, parameters);
             if (result != null)
             {
-                List<TargetStatusModel> data = EJiang.CoreLibrary.PublicLib.JsonHelper.ToObject<List<TargetStatusModel>>(result.ToString());
+                List<TargetStatusModel> data = Growing.AuthorwareCore.Helpers.JsonHelper.ToObject<List<TargetStatusModel>>(result.ToString());
                 ucAddNote.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     // An empty or null reply leaves the current list as it is rather than clearing

@@ -1,6 +1,6 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.Models;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Models;
+using Growing.AuthorwareCore.Helpers;
 using EJiang.CustomControlLibrary;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -145,11 +145,11 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                 {
                     if (string.IsNullOrWhiteSpace(CommentContent))
                     {
-                        EJiangMessageBox.Show(App.Current.Resources["InputComment"].ToString());
+                        EJiangMessageBox.Show(Application.Current.Resources["InputComment"].ToString());
                         return;
                     }
                     // Empty ParentId and ReplyId mark a top-level comment, as opposed to a reply.
-                    AddCommentModel commentModel = new EJiang.CoreLibrary.Models.AddCommentModel
+                    AddCommentModel commentModel = new Growing.AuthorwareCore.Models.AddCommentModel
                     {
                         CommentId = Guid.NewGuid().ToString(),
                         ObjectId = ucCommentList.ActivityId,
@@ -180,12 +180,12 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                         }
                         else
                         {
-                            EJiangMessageBox.Show(App.Current.Resources["CommentFail"].ToString() + "！");
+                            EJiangMessageBox.Show(Application.Current.Resources["CommentFail"].ToString() + "！");
                         }
                     }
                     else
                     {
-                        EJiangMessageBox.Show(App.Current.Resources["CommentFail"].ToString() + "！");
+                        EJiangMessageBox.Show(Application.Current.Resources["CommentFail"].ToString() + "！");
                     }
                 });
             }
@@ -208,7 +208,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                     // parameter must be the comment being answered.
                     UCAddReply uc = new UCAddReply();
                     EJiang.SharePluginLibrary.Views.TemplateView.ChildTemplateWindow window =
-                        new EJiang.SharePluginLibrary.Views.TemplateView.ChildTemplateWindow(uc, App.Current.Resources["Reply"].ToString());
+                        new EJiang.SharePluginLibrary.Views.TemplateView.ChildTemplateWindow(uc, Application.Current.Resources["Reply"].ToString());
                     window.Owner = Window.GetWindow(ucCommentList);
                     window.Show();
                     uc.Closed += (sender, isOk) =>
@@ -216,7 +216,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                         if (isOk)
                         {
                             CommentModel comment = (CommentModel)x;
-                            EJiang.CoreLibrary.Models.AddCommentModel commentModel = new EJiang.CoreLibrary.Models.AddCommentModel
+                            Growing.AuthorwareCore.Models.AddCommentModel commentModel = new Growing.AuthorwareCore.Models.AddCommentModel
                             {
                                 CommentId = Guid.NewGuid().ToString(),
                                 ObjectId = ucCommentList.ActivityId,
@@ -247,12 +247,12 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                                 }
                                 else
                                 {
-                                    EJiangMessageBox.Show(App.Current.Resources["CommentFail"].ToString() + "！");
+                                    EJiangMessageBox.Show(Application.Current.Resources["CommentFail"].ToString() + "！");
                                 }
                             }
                             else
                             {
-                                EJiangMessageBox.Show(App.Current.Resources["CommentFail"].ToString() + "！");
+                                EJiangMessageBox.Show(Application.Current.Resources["CommentFail"].ToString() + "！");
                             }
                         }
                         else
@@ -277,7 +277,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             {
                 return new RelayCommand<object>((x) =>
                 {
-                    if (EJiangMessageBox.Show(App.Current.Resources["IsDelete"].ToString() + "？",
+                    if (EJiangMessageBox.Show(Application.Current.Resources["IsDelete"].ToString() + "？",
                         "提示", EJiang.CustomControlLibrary.EJiangMessageBoxButton.YesNo, EJiangMessageBoxImage.Information) == EJiangMessageBoxResult.Yes)
                     {
                         CommentModel model = (CommentModel)x;
@@ -307,7 +307,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                         }
                         else
                         {
-                            EJiangMessageBox.Show(App.Current.Resources["DeleteError"].ToString() + "！");
+                            EJiangMessageBox.Show(Application.Current.Resources["DeleteError"].ToString() + "！");
                         }
                     }
                 });

@@ -1,6 +1,6 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.Models;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Models;
+using Growing.AuthorwareCore.Helpers;
 using EJiang.CustomControlLibrary;
 using EJiang.SharePluginLibrary.Views;
 using GalaSoft.MvvmLight;
@@ -64,19 +64,19 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
         public ICommand ShowImageDetailCommand => new RelayCommand<object>(x => 
         {
             var photo = x as PhotoModel;
-            var photoPlayer = new PhotoPlayerWindow();
+            var photoPlayer = new Growing.AuthorwareCenter.Views.Player.PicturePlayerWindow();
             photoPlayer.Owner = Window.GetWindow(ucRecordDetail);
-            photoPlayer.PlayImage(photo.PhotoPath);
+            photoPlayer.Play(photo.PhotoPath);
             photoPlayer.ShowDialog();
         });
 
         public ICommand ShowVideoDetailCommand => new RelayCommand<object>(x => 
         {
             var model = x as VideoModel;
-            VideoPlayerWindow videoPlayerWindow = new VideoPlayerWindow();
+            Growing.AuthorwareCenter.VideoPlayerWindow videoPlayerWindow = new Growing.AuthorwareCenter.VideoPlayerWindow();
             videoPlayerWindow.Loaded += (sender, e) =>
             {
-                videoPlayerWindow.PlayVideo(model.Mp4Url);
+                videoPlayerWindow.Play(string.Empty, model.Mp4Url);
             };
             videoPlayerWindow.Owner = Window.GetWindow(ucRecordDetail);
             videoPlayerWindow.ShowDialog();

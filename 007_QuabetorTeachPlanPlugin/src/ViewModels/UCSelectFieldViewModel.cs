@@ -1,6 +1,6 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.Models;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Models;
+using Growing.AuthorwareCore.Helpers;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Quabetor.TeachPlanPlugin.Models;
@@ -105,6 +105,8 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                                         if(SelectedGuideTargets.Any(p=>p.Id==guide.Id))
                                         {
                                             guide.IsSelected = true;
+                                            //换成新加载的对象，取消勾选时才能从已选中移除
+                                            SelectedGuideTargets[SelectedGuideTargets.IndexOf(SelectedGuideTargets.First(p => p.Id == guide.Id))] = guide;
                                         }
                                     }
                                 }

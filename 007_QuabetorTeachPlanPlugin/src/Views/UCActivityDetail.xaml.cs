@@ -17,8 +17,8 @@ namespace Quabetor.TeachPlanPlugin.Views
         /// InitializeComponent runs.
         /// </summary>
         UCActivityDetailViewModel vm = null;
-        public UCActivityDetail(string id, List<EJiang.CoreLibrary.Models.ActivityTypeModel> typeList,
-            List<EJiang.CoreLibrary.Models.DicModel> timeList, bool isSeeOrginal = false)
+        public UCActivityDetail(string id, List<Growing.AuthorwareCore.Models.ActivityTypeModel> typeList,
+            List<Growing.AuthorwareCore.Models.DicModel> timeList, bool isSeeOrginal = false)
         {
             InitializeComponent();
             vm = this.DataContext as UCActivityDetailViewModel;
@@ -32,7 +32,7 @@ namespace Quabetor.TeachPlanPlugin.Views
 
         public string ActivityId { get; set; }
 
-        public List<EJiang.CoreLibrary.Models.ActivityTypeModel> TypeList { get; set; }
+        public List<Growing.AuthorwareCore.Models.ActivityTypeModel> TypeList { get; set; }
 
         public bool IsSeeOrginal { get; set; }
 

@@ -17,7 +17,7 @@ namespace Quabetor.TeachPlanPlugin.Views
     {
         UCAddNoteViewModel vm = null;
         public UCAddNote(string activityId, string title, bool isWholeWeek,
-            List<EJiang.CoreLibrary.Models.DicModel> timeList, DateTime activityDate)
+            List<Growing.AuthorwareCore.Models.DicModel> timeList, DateTime activityDate)
         {
             InitializeComponent();
             vm = this.DataContext as UCAddNoteViewModel;
@@ -46,7 +46,7 @@ namespace Quabetor.TeachPlanPlugin.Views
         /// the day matching the activity date.
         /// </summary>
         public UCAddNote(string activityId, string title, bool isWholeWeek, 
-            List<EJiang.CoreLibrary.Models.DicModel> timeList, DateTime activityDate,
+            List<Growing.AuthorwareCore.Models.DicModel> timeList, DateTime activityDate,
             string content, string noteId) : this(activityId, title, isWholeWeek, timeList, activityDate)
         {
             vm.NoteContent = content;

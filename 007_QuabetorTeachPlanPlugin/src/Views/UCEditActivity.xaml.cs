@@ -14,8 +14,8 @@ namespace Quabetor.TeachPlanPlugin.Views
     public partial class UCEditActivity : UserControl
     {
         UCEditActivityViewModel vm = null;
-        public UCEditActivity(string weekId, string typeId, List<EJiang.CoreLibrary.Models.ActivityTypeModel> typeList,
-            string acitivityDate, List<EJiang.CoreLibrary.Models.DicModel> timeList)
+        public UCEditActivity(string weekId, string typeId, List<Growing.AuthorwareCore.Models.ActivityTypeModel> typeList,
+            string acitivityDate, List<Growing.AuthorwareCore.Models.DicModel> timeList)
         {
             InitializeComponent();
 
@@ -36,8 +36,8 @@ namespace Quabetor.TeachPlanPlugin.Views
         }
 
         //编辑课程构函数
-        public UCEditActivity(string weekId, string typeId, List<EJiang.CoreLibrary.Models.ActivityTypeModel> typeList,
-            string acitivityDate, List<EJiang.CoreLibrary.Models.DicModel> timeList, string activityId, int isClass) : this(weekId, typeId, typeList, acitivityDate, timeList)
+        public UCEditActivity(string weekId, string typeId, List<Growing.AuthorwareCore.Models.ActivityTypeModel> typeList,
+            string acitivityDate, List<Growing.AuthorwareCore.Models.DicModel> timeList, string activityId, int isClass) : this(weekId, typeId, typeList, acitivityDate, timeList)
         {
             this.ActivityId = activityId;
             // Only the value 1 counts as a class; any other number gives false.
@@ -48,7 +48,7 @@ namespace Quabetor.TeachPlanPlugin.Views
         {
             if (this.cBoxType.SelectedItem != null)
             {
-                EJiang.CoreLibrary.Models.ActivityTypeModel selectedGrade = (EJiang.CoreLibrary.Models.ActivityTypeModel)this.cBoxType.SelectedItem;
+                Growing.AuthorwareCore.Models.ActivityTypeModel selectedGrade = (Growing.AuthorwareCore.Models.ActivityTypeModel)this.cBoxType.SelectedItem;
 
                 // A merged type (IsMerge 1) hides the time row, and the selected time is left as
                 // it was.
@@ -82,12 +82,12 @@ namespace Quabetor.TeachPlanPlugin.Views
 
         public bool IsClass { get; set; }
 
-        public List<EJiang.CoreLibrary.Models.DicModel> TimeList { get; set; }
+        public List<Growing.AuthorwareCore.Models.DicModel> TimeList { get; set; }
 
         public string ActivityDate { get; set; }
 
         public event ClosedHandler Closed;
-        public void OnClosed(EJiang.CoreLibrary.Models.ActivityListModel model)
+        public void OnClosed(Growing.AuthorwareCore.Models.ActivityListModel model)
         {
             if (Closed != null)
             {
@@ -95,7 +95,7 @@ namespace Quabetor.TeachPlanPlugin.Views
             }
         }
 
-        public delegate void ClosedHandler(object sender, EJiang.CoreLibrary.Models.ActivityListModel model);
+        public delegate void ClosedHandler(object sender, Growing.AuthorwareCore.Models.ActivityListModel model);
 
     }
 }
