@@ -12,7 +12,7 @@ using Growing.Authorware.Slides;
 using System.Windows.Ink;
 using Growing.Authorware.Core;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System.Collections;
 using System.Windows;
 using Growing.Authorware.Elements;

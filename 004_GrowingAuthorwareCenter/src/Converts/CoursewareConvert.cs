@@ -64,8 +64,9 @@ namespace Growing.AuthorwareCenter.Converts
                     Id = slideId,
                     CoursewareId = docId,
                     OrderNum = orderNum++,
-                    Width = slide.ActualWidth,
-                    Height = slide.ActualHeight,
+                    // The editor shows the slide's part, not the slide control itself.
+                    Width = slide.ActualWidth > 0 ? slide.ActualWidth : slide.Part.ActualWidth,
+                    Height = slide.ActualHeight > 0 ? slide.ActualHeight : slide.Part.ActualHeight,
                     PaintPath = FindServerPath(files, UploadTypes.课件笔迹, slideId),
                     SlideCoverPath = FindServerPath(files, UploadTypes.页面封面, slideId),
                     GroupList = new List<PageGroupModel>(),

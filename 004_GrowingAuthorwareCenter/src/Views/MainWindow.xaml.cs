@@ -611,10 +611,9 @@ namespace Growing.AuthorwareCenter.Views
 
             switch (openMode)
             {
-                // This is the same switch as in MainWindow_Loaded, but the new and local cases do
-                // not list drives, so the file view stays empty after the intro unless something
-                // else fills it.
+                // This is the same switch as in MainWindow_Loaded.
                 case OpenModes.新建课件:
+                    fileSystemView.GetSystemDrives();
                     document.CreateNewSlide();
                     break;
 
@@ -623,6 +622,7 @@ namespace Growing.AuthorwareCenter.Views
                     break;
 
                 case OpenModes.打开本地课件:
+                    fileSystemView.GetSystemDrives();
                     ImportFile();
                     break;
 
@@ -884,9 +884,12 @@ namespace Growing.AuthorwareCenter.Views
             }
             else
             {//资源管理器拖拽操作
-                // Casting without a check assumes FileDrop data; a drop with neither format gives
-                // null and the foreach throws.
+                // A drop with neither format (text, for example) gives null and adds nothing.
                 string[] fileNames = (string[])e.Data.GetData(System.Windows.DataFormats.FileDrop, true);
+                if (fileNames == null)
+                {
+                    return;
+                }
                 foreach (string fileName in fileNames)
                 {
                     // The extension is upper-cased to match the case labels in GetFileType.

@@ -295,7 +295,12 @@ namespace Growing.AuthorwareCenter.Views
                 btnStudent.Visibility = Visibility.Collapsed;
 
             LoadInkSize();
+            // The size set above is laid out first, so InitPage reads the full-screen width.
+            UpdateLayout();
             InitPage();
+            // Play may have run before Loaded (the editor's preview calls it right after Show),
+            // when there were no pages to bind yet.
+            UpdateData();
         }
 
         /// <summary>

@@ -132,6 +132,12 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
         private void OnWorkCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             isBGWorking = false;
+            // Closing mid-export already set DialogResult and closed the window; the worker only
+            // checks for cancellation at its start, so it finishes and must not touch it again.
+            if (bgWorker.CancellationPending)
+            {
+                return;
+            }
             if (e.Error != null)
             {
                 OnExportError();

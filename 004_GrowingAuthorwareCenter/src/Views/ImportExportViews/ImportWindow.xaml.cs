@@ -213,11 +213,6 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
                 {
                     inputStream.Password = password;
                 }
-                string rootFullPath = Path.GetFullPath(unzippath);
-                if (!rootFullPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
-                {
-                    rootFullPath += Path.DirectorySeparatorChar;
-                }
                 ZipEntry entry;
                 while ((entry = inputStream.GetNextEntry()) != null)
                 {
@@ -232,11 +227,11 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
                     {
                         if (entry.CompressedSize == 0)
                         {
-                            break;
+                            continue;
                         }
 
-                        string targetPath = Path.GetFullPath(unzippath + entry.Name);
-                        if (!targetPath.StartsWith(rootFullPath, StringComparison.OrdinalIgnoreCase))
+                        string targetPath = UnZipPath.GetTargetPath(unzippath, entry.Name);
+                        if (targetPath == null)
                         {
                             continue;
                         }
