@@ -1,4 +1,3 @@
-using IxroVo.CoreLibrary.Common;
 
 namespace ClassPlat.Models
 {

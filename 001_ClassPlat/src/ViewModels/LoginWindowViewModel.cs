@@ -1,7 +1,7 @@
-using IxroVo.CoreLibrary.CoreBase;
-using IxroVo.CoreLibrary.Models;
-using IxroVo.CoreLibrary.PublicLib;
-using IxroVo.CustomControlLibrary;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Models;
+using Growing.AuthorwareCore.Helpers;
+using EJiang.CustomControlLibrary;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Threading;
@@ -113,7 +113,10 @@ namespace ClassPlat.ViewModels
             {
                 return new RelayCommand(() =>
                 {
-                    cts.Cancel();
+                    if (cts != null)
+                    {
+                        cts.Cancel();
+                    }
                     //登录新账户ESC则还原登录老账户
                     ConfigBase.UserAccount = iniHelper.ReadString("最后登录人", "LastLoginUser", string.Empty);
                     if (userName == ConfigBase.UserAccount)
@@ -218,7 +221,7 @@ namespace ClassPlat.ViewModels
             {
                 if (!cts.IsCancellationRequested)
                 {
-                    if (t.IsCompleted && t.Result != null)
+                    if (t.Status == TaskStatus.RanToCompletion && t.Result != null)
                     {
                         LoginResultModel teacherLoginModel = t.Result;
                         loginWindow.Dispatcher.BeginInvoke(new Action(() =>
@@ -226,12 +229,12 @@ namespace ClassPlat.ViewModels
                             switch (teacherLoginModel.LoginStatus)
                             {
                                 case E_LoginResult.UserNotExist:
-                                    IxroVoMessageBox.Show(Application.Current.Resources["UserNoExist"].ToString() + "！");
+                                    EJiangMessageBox.Show(Application.Current.Resources["UserNoExist"].ToString() + "！");
                                     CancelLogin();
                                     break;
 
                                 case E_LoginResult.PwdWrong:
-                                    IxroVoMessageBox.Show(Application.Current.Resources["PwdError"].ToString() + "！");
+                                    EJiangMessageBox.Show(Application.Current.Resources["PwdError"].ToString() + "！");
                                     CancelLogin();
                                     break;
 
@@ -254,7 +257,7 @@ namespace ClassPlat.ViewModels
                     {
                         loginWindow.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            IxroVoMessageBox.Show(Application.Current.Resources["ConnectTimeout"].ToString());
+                            EJiangMessageBox.Show(Application.Current.Resources["ConnectTimeout"].ToString());
                             CancelLogin();
                         }));
                     }
@@ -274,12 +277,12 @@ namespace ClassPlat.ViewModels
             if (string.IsNullOrEmpty(userName.Trim()))
             {
                 msg = Application.Current.Resources["InputUserName"].ToString() + "！";
-                IxroVoMessageBox.Show(msg);
+                EJiangMessageBox.Show(msg);
             }
             else if (string.IsNullOrEmpty(Password.Trim()))
             {
                 msg = Application.Current.Resources["InputUserPwd"].ToString() + "！";
-                IxroVoMessageBox.Show(msg);
+                EJiangMessageBox.Show(msg);
             }
             else
             {

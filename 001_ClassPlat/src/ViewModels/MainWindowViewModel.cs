@@ -5,15 +5,15 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using IxroVo.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore.Helpers;
 using ClassPlat.Views;
 using System.Windows.Controls;
-using IxroVo.SharePluginLibrary.Views;
-using IxroVo.CustomControlLibrary;
+using EJiang.SharePluginLibrary.Views;
+using EJiang.CustomControlLibrary;
 using System.Collections.Generic;
-using IxroVo.CoreLibrary.Models;
-using IxroVo.CoreLibrary.CoreBase;
-using IxroVo.SharePluginLibrary;
+using Growing.AuthorwareCore.Models;
+using Growing.AuthorwareCore;
+using EJiang.SharePluginLibrary;
 using System.Reflection;
 using System.Timers;
 using System.IO;
@@ -22,15 +22,16 @@ using System.Windows.Media;
 using System.Net.NetworkInformation;
 using Quabetor.CoursewareLibPlugin.Views;
 using Quabetor.CoursewareLibPlugin.ViewModels;
-using IxroVo.GraffitiboardPlugin.Views;
+using GraffitiboardWindow = Growing.AuthorwareCenter.Views.GraffitiboardWindow;
+using CameraWindow = Growing.AuthorwareCenter.Views.CameraWindow;
 using IxroVo.ResourceCenterPlugin.Views;
-using IxroVo.SharePluginLibrary.Models;
-using IxroVo.CoreLibrary.CacheLib;
+using EJiang.SharePluginLibrary.Models;
+using Growing.AuthorwareCore.Helpers;
 using IxroVo.ClassAlbumPlugin.Views;
 using Quabetor.TeachPlanPlugin.Views;
 using IxroVo.DrawBookPlugin.Views;
 using IxroVo.CartoonLibPlugin.Views;
-using IxroVo.SharePluginLibrary.ViewModels;
+using EJiang.SharePluginLibrary.ViewModels;
 using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
 using IxroVo.OpusSetPlugin.Views;
@@ -52,7 +53,7 @@ namespace ClassPlat.ViewModels
         private ModuleTemplateWindow moduleTemplateWindow = null;
         private SysConfigWindow sysConfigWindow;
         private GraffitiboardWindow graffitiboardWindow;
-        private IxroVoProgressBar ixrovoProgressBar;
+        private EJiangProgressBar ejiangProgressBar;
         private ComboBox cbClassList;
         private Grid gridMiddle;
         private Grid gridLeft;
@@ -425,7 +426,7 @@ namespace ClassPlat.ViewModels
             {
                 return new RelayCommand(() =>
                 {
-                    if (IxroVoMessageBox.Show(Application.Current.Resources["IsLogout"].ToString() + "？", "提示", IxroVoMessageBoxButton.OKCancel, IxroVoMessageBoxImage.Question) == IxroVoMessageBoxResult.OK)
+                    if (EJiangMessageBox.Show(Application.Current.Resources["IsLogout"].ToString() + "？", "提示", EJiangMessageBoxButton.OKCancel, EJiangMessageBoxImage.Question) == EJiangMessageBoxResult.OK)
                     {
                         ConfigBase.UserAccount = string.Empty;
                         ConfigBase.TeacherId = string.Empty;
@@ -484,7 +485,7 @@ namespace ClassPlat.ViewModels
                 {
                     mainWindow = (MainWindow)x;
                     //获取ejiangProgressBar控件
-                    ixrovoProgressBar = (IxroVoProgressBar)mainWindow.FindName("ixrovoProgressBar");
+                    ejiangProgressBar = (EJiangProgressBar)mainWindow.FindName("ejiangProgressBar");
                     //获取mini音乐播放器
                     ucMiniMusicPlayer = (UCMiniMusicPlayer)mainWindow.FindName("ucMiniMusicPlayer");
                     ucMiniMusicPlayer.ClickPlaylist += ucMiniMusicPlayer_ClickPlaylist;
@@ -651,7 +652,7 @@ namespace ClassPlat.ViewModels
             {
                 return new RelayCommand(() =>
                 {
-                    if (IxroVoMessageBox.Show(Application.Current.Resources["SwitchTaskBarTip"].ToString() + "？", "提示", IxroVoMessageBoxButton.YesNo, IxroVoMessageBoxImage.Question) == IxroVoMessageBoxResult.Yes)
+                    if (EJiangMessageBox.Show(Application.Current.Resources["SwitchTaskBarTip"].ToString() + "？", "提示", EJiangMessageBoxButton.YesNo, EJiangMessageBoxImage.Question) == EJiangMessageBoxResult.Yes)
                     {
                         // The flag is toggled and saved to the ini file, then the app restarts
                         // from the working directory so the new setting applies at startup.
@@ -1081,6 +1082,7 @@ namespace ClassPlat.ViewModels
                         moduleTemplateWindow = new ModuleTemplateWindow(Application.Current.Resources["Instructions"].ToString(), uc10);
                         break;
                     case "OfflineCourseware":
+                        OpenOfflineCourseware();
                         break;
                     case "PhotoVideoDownload":
                         var uc11 = new UCClassStatistics();
@@ -1130,13 +1132,13 @@ namespace ClassPlat.ViewModels
             blur.KernelType = KernelType.Gaussian;
             mainWindow.Effect = blur;
 
-            var w = new CameraControlWindow();
+            var w = new CameraWindow();
             //监听窗口关闭事件
             w.Closing += new System.ComponentModel.CancelEventHandler(camera_Closing);
             //监听完成拍照事件
             w.CaptureCompleted += camera_CaptureCompleted;
             //监听完成录制事件
-            w.RecordCompleted += camera_RecordCompleted;
+            w.VideoOK += (thumbnailPath, fileName) => camera_RecordCompleted(fileName);
             w.Owner = mainWindow;
             w.ShowDialog();
         }
@@ -1157,7 +1159,7 @@ namespace ClassPlat.ViewModels
         private void camera_RecordCompleted(string iFileName)
         {
             //打开上传向导窗口
-            if (IxroVoMessageBox.Show(Application.Current.Resources["IsUploadVideo"].ToString() + "？", string.Empty, IxroVoMessageBoxButton.OKCancel, IxroVoMessageBoxImage.Question) == IxroVoMessageBoxResult.OK)
+            if (EJiangMessageBox.Show(Application.Current.Resources["IsUploadVideo"].ToString() + "？", string.Empty, EJiangMessageBoxButton.OKCancel, EJiangMessageBoxImage.Question) == EJiangMessageBoxResult.OK)
             {
                 MoveFileToUploadDir(iFileName, 2);
             }
@@ -1574,7 +1576,7 @@ namespace ClassPlat.ViewModels
         private void OpenMaskWindow(string iContent)
         {
             MaskWindowContent = iContent;
-            ixrovoProgressBar.Visibility = Visibility.Visible;
+            ejiangProgressBar.Visibility = Visibility.Visible;
         }
 
         /// <summary>
@@ -1584,7 +1586,7 @@ namespace ClassPlat.ViewModels
         {
             mainWindow.Dispatcher.BeginInvoke(new Action(() =>
             {
-                ixrovoProgressBar.Visibility = Visibility.Hidden;
+                ejiangProgressBar.Visibility = Visibility.Hidden;
             }));
         }
 
@@ -1709,7 +1711,7 @@ namespace ClassPlat.ViewModels
         {
             // Timers, transfers and child windows are stopped only after the user confirms;
             // cancelling leaves everything running.
-            if (IxroVoMessageBox.Show(Application.Current.Resources["IsExitGrowing"].ToString() + "？", "提示", IxroVoMessageBoxButton.OKCancel, IxroVoMessageBoxImage.Question) == IxroVoMessageBoxResult.OK)
+            if (EJiangMessageBox.Show(Application.Current.Resources["IsExitGrowing"].ToString() + "？", "提示", EJiangMessageBoxButton.OKCancel, EJiangMessageBoxImage.Question) == EJiangMessageBoxResult.OK)
             {
                 if (timer != null)
                 {

@@ -1,4 +1,3 @@
-using EJiang;
 using System;
 using System.IO;
 using System.Reflection;
@@ -6,16 +5,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
-using ClassPlat.Model;
-using ClassPlat.Utils;
-using ClassPlat.ViewModel;
-using EJiang.CoreLibrary.PublicLib;
-using EJiang.CoreLibrary;
+using Growing.AuthorwareCore.Helpers;
 using System.Windows.Threading;
 using System.Drawing.Imaging;
 using System.Diagnostics;
 using System.Runtime.Remoting.Channels;
-using EJiang.CoreLibrary.CoreBase;
+using Growing.AuthorwareCore;
 
 namespace ClassPlat.Views
 {

@@ -8,14 +8,13 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Interop;
 using System.Windows.Shapes;
-using EJiang.CoreLibrary.CacheLib;
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.EventLib;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore.Helpers;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Helpers;
 using Quabetor.CoursewareLibPlugin.ViewModels;
-using Gma.QrCodeNet.Encoding;
 using GalaSoft.MvvmLight.Messaging;
 using Quabetor.CoursewareLibPlugin.Models;
+using AddCourseRecordModel = Growing.AuthorwareCenter.Models.AddCourseRecordModel;
 using EJiang.SharePluginLibrary.Models;
 
 namespace ClassPlat.Views
@@ -65,7 +64,7 @@ namespace ClassPlat.Views
                 }
                 else if (ptrData == new IntPtr(1))
                 {
-                    Messenger.Default.Send<E_MessageType>(E_MessageType.RefreshCourseList);
+                    Messenger.Default.Send<E_MessageType>(E_MessageType.新增课件);
                 }
             }
             return hwnd;

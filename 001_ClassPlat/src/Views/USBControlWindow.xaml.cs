@@ -1,4 +1,4 @@
-using EJiang.CoreLibrary.CoreBase;
+using Growing.AuthorwareCore;
 using System;
 using System.Windows;
 using System.Windows.Controls;

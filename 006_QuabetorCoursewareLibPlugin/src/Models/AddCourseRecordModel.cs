@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
-using EJiang.CoreLibrary.Models;
+using Growing.AuthorwareCore.Models;
 using GalaSoft.MvvmLight;
 using Newtonsoft.Json;
+using Quabetor.CoursewareLibPlugin.Models.Detail;
 
 namespace Quabetor.CoursewareLibPlugin.Models
 {

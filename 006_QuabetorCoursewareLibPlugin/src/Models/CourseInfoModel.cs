@@ -1,7 +1,5 @@
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore.Helpers;
 using Growing.Authorware;
-using Growing.PubInterface;
-using GxImportCwHandler.COMInterop;
 using Quabetor.CoursewareLibPlugin.Models;
 using Newtonsoft.Json;
 using System;

@@ -1,4 +1,4 @@
-using EJiang.CoreLibrary.Models;
+using Growing.AuthorwareCore.Models;
 using Quabetor.CoursewareLibPlugin.Models.Detail;
 using Newtonsoft.Json;
 using System;

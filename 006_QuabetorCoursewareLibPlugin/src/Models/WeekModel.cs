@@ -1,4 +1,3 @@
-using Quabetor.CoursewareLibPlugin.Common;
 using Newtonsoft.Json;
 using System;
 

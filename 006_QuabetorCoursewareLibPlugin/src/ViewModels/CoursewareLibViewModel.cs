@@ -1,4 +1,4 @@
-using EJiang.CoreLibrary.CoreBase;
+using Growing.AuthorwareCore;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System.Windows;

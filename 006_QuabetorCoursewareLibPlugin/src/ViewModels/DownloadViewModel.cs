@@ -6,17 +6,14 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using EJiang.CoreLibrary.CacheLib;
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore.Helpers;
+using Growing.AuthorwareCore;
 using GalaSoft.MvvmLight;
 using Growing.Authorware.Models;
 using Growing.AuthorwareCenter.Models;
 using Quabetor.CoursewareLibPlugin.Models;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Zip;
-using EJiang.SharePluginLibrary.SharePointBase;
-using EJiang.SharePluginLibrary.UserDataBase;
 
 namespace Quabetor.CoursewareLibPlugin.ViewModels
 {

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Windows.Resources;
 using System.IO.Compression;
 using System.Globalization;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore.Helpers;
 using Growing.AuthorwareCenter.Models;
 using Growing.Authorware.Models;
 using System.Windows.Documents;

@@ -1,6 +1,6 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.Models;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Models;
+using Growing.AuthorwareCore.Helpers;
 using EJiang.CustomControlLibrary;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -348,7 +348,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     else
                     {
                         // Unfollowing asks for confirmation first, while following does not.
-                        if (EJiangMessageBox.Show(Application.Current.Resources["IsCancelFollow"].ToString(), string.Empty, EJiangMessageBoxButton.OKCancle, EJiangMessageBoxImage.Question) == EJiangMessageBoxResult.OK)
+                        if (EJiangMessageBox.Show(Application.Current.Resources["IsCancelFollow"].ToString(), string.Empty, EJiangMessageBoxButton.OKCancel, EJiangMessageBoxImage.Question) == EJiangMessageBoxResult.OK)
                         {
                             Task.Factory.StartNew(() =>
                             {

@@ -1,5 +1,5 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Helpers;
 using EJiang.CustomControlLibrary;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -321,7 +321,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             {
                 return new RelayCommand(() =>
                 {
-                    ConfigBase.StartAuthorware(Growing.AuthorwareCenter.E_StartAuthorwareType.NewCourseware, "0", Window.GetWindow(ucPersonal), null);
+                    ConfigBase.StartAuthorware(2, "0", Window.GetWindow(ucPersonal), null);
                 });
             }
         }
@@ -406,9 +406,9 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                             if (isPublish)
                             {
                                 course.IsPublish = 1;
-                                // publishType 0 means class scope. Any other value means school
-                                // scope, the same mapping PublishCommand uses.
-                                course.LimitType = publishType == 0 ? E_LimitType.班级 : E_LimitType.学校;
+                                // publishType 0 is 公开, any other value 订阅可见, the same mapping
+                                // PublishCommand and the course detail use.
+                                course.LimitType = publishType == 0 ? E_LimitType.公开 : E_LimitType.订阅可见;
                             }
                             else
                             {
@@ -451,7 +451,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     var model = (WeekCourseListModel)x;
                     // Deletion asks for confirmation first, and the plan is removed locally only
                     // after the server reports success.
-                    if (EJiangMessageBox.Show(Application.Current.Resources["IsDeleteCoursePlan"].ToString(), string.Empty, EJiangMessageBoxButton.OK_Cancel, EJiangMessageBoxImage.Question) == EJiangMessageBoxResult.OK)
+                    if (EJiangMessageBox.Show(Application.Current.Resources["IsDeleteCoursePlan"].ToString(), string.Empty, EJiangMessageBoxButton.OKCancel, EJiangMessageBoxImage.Question) == EJiangMessageBoxResult.OK)
                     {
                         Task.Factory.StartNew(() =>
                         {
@@ -528,7 +528,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                                 {
                                     templateWindow.Close();
                                     model.IsPublish = 1;
-                                    model.LimitType = publishType == 0 ? E_LimitType.班级 : E_LimitType.学校;
+                                    model.LimitType = publishType == 0 ? E_LimitType.公开 : E_LimitType.订阅可见;
                                 }
                                 else
                                 {
@@ -587,7 +587,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     }
                     else
                     {
-                        if (EJiangMessageBox.Show(Application.Current.Resources["IsCancelShare"].ToString(), string.Empty, EJiangMessageBoxButton.OK_Cancel, EJiangMessageBoxImage.Question) == EJiangMessageBoxResult.OK)
+                        if (EJiangMessageBox.Show(Application.Current.Resources["IsCancelShare"].ToString(), string.Empty, EJiangMessageBoxButton.OKCancel, EJiangMessageBoxImage.Question) == EJiangMessageBoxResult.OK)
                         {
                             Task.Factory.StartNew(() =>
                             {

@@ -1,7 +1,6 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.Models;
-using EJiang.CoreLibrary.PublicLib;
-using EJiang.CustomControlLibrary.CustomControls;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Models;
+using Growing.AuthorwareCore.Helpers;
 using Quabetor.CoursewareLibPlugin.Models;
 using Quabetor.CoursewareLibPlugin.Views;
 using Quabetor.CoursewareLibPlugin.Views.Detail;

@@ -1,4 +1,4 @@
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore.Helpers;
 using System;
 using System.Windows;
 using System.Windows.Input;

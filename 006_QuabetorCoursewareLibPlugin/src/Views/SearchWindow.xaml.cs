@@ -3,8 +3,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Quabetor.CoursewareLibPlugin.ViewModels;
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Helpers;
 using System;
 using EJiang.CustomControlLibrary;
 

@@ -1,4 +1,3 @@
-using Quabetor.CoursewareLibPlugin.Common;
 using Quabetor.CoursewareLibPlugin.ViewModels;
 using Newtonsoft.Json;
 using System;

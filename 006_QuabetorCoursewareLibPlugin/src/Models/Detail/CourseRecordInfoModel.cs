@@ -1,3 +1,4 @@
+using Growing.AuthorwareCenter.Models;
 using Quabetor.CoursewareLibPlugin.ViewModels;
 using System;
 using System.Collections.Generic;

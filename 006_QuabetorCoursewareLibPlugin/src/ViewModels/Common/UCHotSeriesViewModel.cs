@@ -1,5 +1,5 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Helpers;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Quabetor.CoursewareLibPlugin.Models;

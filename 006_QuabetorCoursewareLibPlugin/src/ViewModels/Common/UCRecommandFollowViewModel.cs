@@ -1,13 +1,9 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Helpers;
 using EJiang.CustomControlLibrary;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using GxSelCourseware.DBOpt;
-using Growing.Messages;
-using Growing.PubInterface;
-using Growing.ToolsImpl;
 using Quabetor.CoursewareLibPlugin.Models;
 using Quabetor.CoursewareLibPlugin.Views;
 using Quabetor.CoursewareLibPlugin.Views.Common;

@@ -6,23 +6,16 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Growing.Messages;
-using GxSelCourseware.DBOpt;
-using Growing.ToolsImpl;
 using System.Windows;
-using Growing.PubInterface;
-using EJiang.SharePluginLibrary.Messages;
 using System.Windows.Threading;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore.Helpers;
 using Quabetor.CoursewareLibPlugin.Models;
-using Quabetor.CoursewareLibPlugin.Views.Record;
-using EJiang.CoreLibrary.CoreBase;
+using Growing.AuthorwareCore;
 using Quabetor.CoursewareLibPlugin.Views;
 
 using EJiang.CustomControlLibrary;
 using Quabetor.CoursewareLibPlugin.Views.Common;
 using Quabetor.CoursewareLibPlugin.Views.Detail;
-using Quabetor.CoursewareLibPlugin.Views.Search;
 
 namespace Quabetor.CoursewareLibPlugin.ViewModels.Common
 {

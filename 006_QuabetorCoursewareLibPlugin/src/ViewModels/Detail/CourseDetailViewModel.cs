@@ -2,11 +2,10 @@ using Quabetor.CoursewareLibPlugin.Models;
 using Quabetor.CoursewareLibPlugin.Models.Detail;
 using Quabetor.CoursewareLibPlugin.Views.Common;
 using Quabetor.CoursewareLibPlugin.Views.Detail;
-using EJiang.CoreLibrary.CacheLib;
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore.Helpers;
+using Growing.AuthorwareCore;
 using EJiang.CustomControlLibrary;
-using EJiang.SharePluginLibrary.Views;
+using Growing.AuthorwareCenter;
 using EJiang.SharePluginLibrary.Views.TemplateView;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -660,7 +659,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                     {
                         // Playback is started from Loaded because ShowDialog blocks until the
                         // player closes, so no call placed after it would run in time.
-                        player.PlayVideo(model.FilePath);
+                        player.Play(model.FileName, model.FilePath);
                     });
                     player.Owner = courseDetailWindow;
                     player.ShowDialog();
@@ -1648,6 +1647,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                                 {
                                     // The 删除课件 message is sent before the window closes.
                                     Messenger.Default.Send(E_MessageType.删除课件);
+                                    courseDetailWindow.IsChanged = true;
                                     courseDetailWindow.Close();
                                 }
                                 else
@@ -1751,7 +1751,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                                     courseDetailWindow.spStatus.Visibility = Visibility.Visible;
                                     if (LimitType == E_LimitType.公开)
                                     {
-                                        courseDetailWindow.imgStatus.Source = new BitmapImage(new Uri("/EJiang.ThemeLibrary;component/Images/v1/解锁.png", UriKind.Relative));
+                                        // 解锁图在主题库 EJiang.ThemeLibrary 中，本仓库没有，从略；txtStatus 显示 LimitType。
                                     }
                                     courseDetailWindow.OnChangedPublishStatus(true, publishType);
                                 }
@@ -1851,6 +1851,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                                     if (isSuccess)
                                     {
                                         templateWindow.Close();
+                                        courseDetailWindow.IsChanged = true;
                                         #region 绑定最新的数据
                                         {
                                             CoursewareName = courseInfo.CourseName;
@@ -1950,7 +1951,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                             // For the owner, only a public courseware gets the unlock image.
                             if (LimitType == E_LimitType.公开)
                             {
-                                courseDetailWindow.imgStatus.Source = new BitmapImage(new Uri("/EJiang.ThemeLibrary;component/Images/v1/解锁.png", UriKind.Relative));
+                                // 解锁图在主题库 EJiang.ThemeLibrary 中，本仓库没有，从略；txtStatus 显示 LimitType。
                             }
                         }
                     }
@@ -1968,7 +1969,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                         // imgStatus as it is.
                         if (LimitType == E_LimitType.公开 || LimitType == E_LimitType.订阅可见 && IsAccess)
                         {
-                            courseDetailWindow.imgStatus.Source = new BitmapImage(new Uri("/EJiang.ThemeLibrary;component/Images/v1/解锁.png", UriKind.Relative));
+                            // 解锁图在主题库 EJiang.ThemeLibrary 中，本仓库没有，从略；txtStatus 显示 LimitType。
                         }
                         if (string.IsNullOrWhiteSpace(Intro))
                         {

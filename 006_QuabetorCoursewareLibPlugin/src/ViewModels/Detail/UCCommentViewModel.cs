@@ -1,5 +1,5 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Helpers;
 using EJiang.CustomControlLibrary;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;

@@ -1,6 +1,6 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.Models;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Models;
+using Growing.AuthorwareCore.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,14 +1,9 @@
-using EJiang.CoreLibrary.Tool;
 using EJiang.SharePluginLibrary;
-using Quabetor.CoursewareLibPlugin.Common;
-using Quabetor.CoursewareLibPlugin.Helper;
-using Quabetor.CoursewareLibPlugin.ServerAPIs;
 using Quabetor.CoursewareLibPlugin.ViewModels.Common;
 using Newtonsoft.Json.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using static Quabetor.CoursewareLibPlugin.Common.Ex;
 
 namespace Quabetor.CoursewareLibPlugin.Views.Common
 {

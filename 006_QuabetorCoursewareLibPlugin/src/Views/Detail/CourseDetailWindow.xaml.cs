@@ -1,8 +1,6 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.PublicLib;
-using EJiang.SharePluginLibrary.Common;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Helpers;
 using Growing.Authorware;
-using Quabetor.CoursewareLibPlugin.Entitys;
 using Quabetor.CoursewareLibPlugin.ViewModels;
 using Quabetor.CoursewareLibPlugin.Views.Common;
 using System.Windows;
@@ -17,7 +15,7 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
     /// <summary>
     /// CourseDetailWindow.xaml 的交互逻辑
     /// </summary>
-    public partial class CourseDetailWindow : Window
+    public partial class CourseDetailWindow : ChangeReportingWindow
     {
         #region 构造及析构
 
@@ -247,6 +245,7 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
         /// </summary>
         public void OnArrangeCourseTable()
         {
+            IsChanged = true;
             // Raising with no subscribers does nothing.
             if (ArrangeCourseTable != null)
             {
@@ -264,6 +263,7 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
         /// </summary>
         public void OnChangedShareStatus(bool isShared)
         {
+            IsChanged = true;
             if (ChangedShareStatus != null)
             {
                 ChangedShareStatus(this, isShared);
@@ -280,6 +280,7 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
         /// </summary>
         public void OnChangedPublishStatus(bool isPublish, int publishType)
         {
+            IsChanged = true;
             if (ChangedPublishStatus != null)
             {
                 ChangedPublishStatus(this, isPublish, publishType);

@@ -1,9 +1,5 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.PublicLib;
-using EJiang.SharePluginLibrary.Common;
-using Growing.AuthorwareCenter.Core.DataModels.UserModels.RequestModels;
-using Growing.AuthorwareCenter.Core.DataModels.UserModels.ResponseModels;
-using Quabetor.CoursewareLibPlugin.Common;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Helpers;
 using Quabetor.CoursewareLibPlugin.Views.Common;
 using Microsoft.Win32;
 using System;
@@ -82,9 +78,8 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
         /// <param name="e"></param>
         private void ModuleTemplateWindow_Closed(object sender, EventArgs e)
         {
-            // Here the shared token is only cancelled, not reset, so it stays cancelled for later
-            // users after this window closes.
-            ConfigBase.CancellationToken.Cancel();
+            // Resets the shared token like the other windows, so the opener's later loads still run.
+            ConfigBase.ResetCancellationTokenSource();
 
             // Reactivating the owner gives it focus back; a window opened without an owner skips
             // this.

@@ -1,12 +1,10 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.Models;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Models;
+using Growing.AuthorwareCore.Helpers;
 using EJiang.CustomControlLibrary;
-using EJiang.CustomControlLibrary.EJiangBase;
 using Quabetor.CoursewareLibPlugin.Models;
 using Quabetor.CoursewareLibPlugin.ViewModels;
 using Quabetor.CoursewareLibPlugin.ViewModels.Detail;
-using Quabetor.CoursewareLibPlugin.Views.LocalData;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -21,7 +19,7 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
     /// <summary>
     /// RecordDetailWindow.xaml 的交互逻辑
     /// </summary>
-    public partial class RecordDetailWindow : Window
+    public partial class RecordDetailWindow : ChangeReportingWindow
     {
         /// <summary>
         /// Identifier of the recording this window shows; it is only stored here and read by code
@@ -165,11 +163,12 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
         public delegate void ChangedShareStatusHandler(object sender, bool isShared);
         public event ChangedShareStatusHandler ChangedShareStatus;
         /// <summary>
-        /// Raises ChangedShareStatus with the new shared flag; when nothing is subscribed, nothing
-        /// happens.
+        /// Raises ChangedShareStatus with the new shared flag and marks the record changed; when
+        /// nothing is subscribed, nothing else happens.
         /// </summary>
         public void OnChangedShareStatus(bool isShared)
         {
+            IsChanged = true;
             this.ChangedShareStatus?.Invoke(this, isShared);
         }
     }

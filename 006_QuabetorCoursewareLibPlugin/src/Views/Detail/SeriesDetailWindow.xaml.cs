@@ -1,8 +1,7 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.Models;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Models;
+using Growing.AuthorwareCore.Helpers;
 using EJiang.CustomControlLibrary;
-using EJiang.CustomControlLibrary.EJiangBase;
 using Quabetor.CoursewareLibPlugin.Models;
 using Quabetor.CoursewareLibPlugin.ViewModels.Detail;
 using System;

@@ -1,6 +1,6 @@
-using EJiang.CoreLibrary.CoreBase;
-using EJiang.CoreLibrary.Models;
-using EJiang.CoreLibrary.PublicLib;
+using Growing.AuthorwareCore;
+using Growing.AuthorwareCore.Models;
+using Growing.AuthorwareCore.Helpers;
 using EJiang.CustomControlLibrary;
 using EJiang.SharePluginLibrary.FileHandler;
 using Quabetor.CoursewareLibPlugin.Models.Detail;
@@ -438,9 +438,8 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
                 double hour = int.Parse(timesplit[0]) * 3600; //小时
                 double minute = int.Parse(timesplit[1]) * 60; //分钟
                 double second = int.Parse(timesplit[2]); //秒
-                // Integer division makes this part 0 whenever the fraction has fewer than four
-                // digits.
-                double ms = int.Parse(timesplit[3]) / 1000;//毫秒
+                // ffmpeg prints the fraction in hundredths of a second, e.g. "00:01:02.45".
+                double ms = int.Parse(timesplit[3]) / 100.0;//毫秒
                 seconds = hour + minute + second + ms;
             }
             catch (Exception ex)

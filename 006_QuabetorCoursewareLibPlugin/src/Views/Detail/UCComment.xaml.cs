@@ -1,7 +1,4 @@
-using EJiang.CoreLibrary.Tool;
 using EJiang.SharePluginLibrary;
-using Quabetor.CoursewareLibPlugin.Helper;
-using Quabetor.CoursewareLibPlugin.ServerAPIs;
 using Quabetor.CoursewareLibPlugin.ViewModels.Detail;
 using System;
 using System.Windows;

@@ -1,15 +1,10 @@
-using EJiang.CoreLibrary.Tool;
 using EJiang.SharePluginLibrary;
-using Quabetor.CoursewareLibPlugin.Common;
-using Quabetor.CoursewareLibPlugin.Helper;
 using Quabetor.CoursewareLibPlugin.Models.Detail;
-using Quabetor.CoursewareLibPlugin.ServerAPIs;
 using Quabetor.CoursewareLibPlugin.ViewModels.Common;
 using Quabetor.CoursewareLibPlugin.ViewModels.Detail;
 using Newtonsoft.Json.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using static Quabetor.CoursewareLibPlugin.Common.Ex;
 
 namespace Quabetor.CoursewareLibPlugin.Views.Detail
 {
