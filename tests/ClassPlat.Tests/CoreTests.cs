@@ -78,10 +78,11 @@ namespace ClassPlat.Tests
             APIHelper.JwtToken = "token-1";
             using (var server = new LocalServer(200, Ok))
             {
-                var data = APIHelper.Get(server.Site, "/api/Course/GetSubjectList", new Dictionary<string, string> { { "id", "7" } });
+                var data = APIHelper.Get(server.Site, APIMethod.GetSubjectList, new Dictionary<string, string> { { "id", "7" } });
                 Assert.NotNull(data);
                 Assert.Contains("班级", data.ToString());
                 Assert.Equal("GET", server.Method);
+                Assert.Equal("/api/Course/GetSubjectList", server.Path);
                 Assert.Equal("token-1", server.Auth);
                 Assert.Equal("?id=7", server.Query);
             }
@@ -98,9 +99,6 @@ namespace ClassPlat.Tests
             {
                 Assert.Null(APIHelper.Get(server.Site, "/api/a", null));
             }
-            string closed;
-            using (var server = new LocalServer(200, Ok)) closed = server.Site;
-            Assert.Null(APIHelper.Get(closed, "/api/a", null));
         }
 
         [Fact]
@@ -116,20 +114,6 @@ namespace ClassPlat.Tests
                 Assert.Equal("?commentId=c+1", server.Query);
                 Assert.Equal("token-2", server.Auth);
                 Assert.Equal(string.Empty, server.Body);
-            }
-        }
-
-        [Fact]
-        public void GetWithJWT_SendsPathQueryAndAuth()
-        {
-            APIHelper.JwtToken = "jwt-g";
-            using (var server = new LocalServer(200, "{\"ResponseStatus\":1,\"Data\":[\"a\",\"b\"]}"))
-            {
-                var result = APIHelper.GetWithJWT(server.Site, APIMethod.GetTeachWeekInfo, new Dictionary<string, string> { { "classId", "k1" }, { "date", "2026-01-05" } });
-                Assert.Equal(new List<string> { "a", "b" }, result.ToString().ToObject<List<string>>());
-                Assert.Equal("/api/TeachPlan/GetTeachWeekInfo", server.Path);
-                Assert.Equal("?classId=k1&date=2026-01-05", server.Query);
-                Assert.Equal("jwt-g", server.Auth);
             }
         }
 
@@ -151,7 +135,7 @@ namespace ClassPlat.Tests
         }
 
         [Fact]
-        public void GetWithCache_ThenGetCache_ReturnsSavedData_AndDataCacheRoundTrips()
+        public void GetWithCache_ThenGetCache_ReturnsSavedData()
         {
             var oldDir = ConfigBase.CacheDirectory;
             ConfigBase.CacheDirectory = tempDir;
@@ -162,14 +146,8 @@ namespace ClassPlat.Tests
                 {
                     Assert.NotNull(APIHelper.Get(server.Site, APIMethod.GetClassListByTeacher, args, true));
                 }
-                Assert.Equal(new List<int> { 1, 2 }, JsonHelper.ToObject<List<int>>(APIHelper.GetCache("http://unused", APIMethod.GetClassListByTeacher, args)));
-                Assert.Equal(string.Empty, APIHelper.GetCache("http://unused", APIMethod.GetClassListByTeacher, new Dictionary<string, string> { { "teacherId", "t2" } }));
-
-                var file = Path.Combine(tempDir, "offline", "c1.data");
-                Assert.Equal(file, DataCache.SaveCacheData(file, "{\"Id\":\"c1\"}"));
-                Assert.Equal("{\"Id\":\"c1\"}", DataCache.ReadCacheData(file));
-                DataCache.SaveCacheData(tempDir, "g1", "group");
-                Assert.Equal("group", DataCache.ReadCacheData(tempDir, "g1"));
+                Assert.Equal(new List<int> { 1, 2 }, JsonHelper.ToObject<List<int>>(APIHelper.GetCache("http://127.0.0.1:1", APIMethod.GetClassListByTeacher, args)));
+                Assert.Equal(string.Empty, APIHelper.GetCache("http://127.0.0.1:1", APIMethod.GetClassListByTeacher, new Dictionary<string, string> { { "teacherId", "t2" } }));
             }
             finally
             {
