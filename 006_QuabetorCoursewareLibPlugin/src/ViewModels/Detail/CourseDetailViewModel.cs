@@ -8,7 +8,7 @@ using EJiang.CustomControlLibrary;
 using Growing.AuthorwareCenter;
 using EJiang.SharePluginLibrary.Views.TemplateView;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf; // WPF RelayCommand: re-queries CanExecute, so the comment button enables when text is typed
 using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;

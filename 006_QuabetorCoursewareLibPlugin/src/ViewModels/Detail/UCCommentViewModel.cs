@@ -2,7 +2,7 @@ using Growing.AuthorwareCore;
 using Growing.AuthorwareCore.Helpers;
 using EJiang.CustomControlLibrary;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf; // WPF RelayCommand: re-queries CanExecute, so the comment button enables when text is typed
 using Quabetor.CoursewareLibPlugin.Models;
 using Quabetor.CoursewareLibPlugin.Views.Detail;
 using System;

@@ -13,7 +13,7 @@ namespace Quabetor.CoursewareLibPlugin.Views.Common
     public partial class UCRecommandFollow : UserControl
     {
         /// <summary>
-        /// No state of its own; InitializeComponent only loads the XAML layout, an empty Grid.
+        /// No state of its own; InitializeComponent only loads the XAML layout.
         /// </summary>
         public UCRecommandFollow()
         {

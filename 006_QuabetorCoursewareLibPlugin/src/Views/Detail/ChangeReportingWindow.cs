@@ -30,12 +30,23 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
         {
             if (isDialog && IsChanged)
             {
-                DialogResult = true;
+                // 已经以 DialogResult 关闭（见 Hide）时不再设置
+                if (IsVisible) DialogResult = true;
             }
             else
             {
                 base.Close();
             }
+        }
+
+        /// <summary>
+        /// 拖动关闭先 Hide 再 Close：Hide 会让 ShowDialog 以 false 返回，之后再设 DialogResult 会抛异常，
+        /// 所以模态且有改动时在这里以 DialogResult = true 关闭
+        /// </summary>
+        public new void Hide()
+        {
+            if (isDialog && IsChanged) DialogResult = true;
+            else base.Hide();
         }
     }
 }

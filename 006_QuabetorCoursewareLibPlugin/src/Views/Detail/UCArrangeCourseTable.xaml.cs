@@ -124,8 +124,8 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
         private void BtnCancel_Click(object sender, RoutedEventArgs e)
         {
             // Cancel still parses and reports the date and time, so the handler must check isOk
-            // rather than the date.
-            DateTime selectedDate = DateTime.Parse(string.Format("{0} {1}", dpTime.SelectedDate.Value.ToString("yyyy-MM-dd"), txtTime.Text));
+            // rather than the date; a cleared date reports day 0001-01-01 instead of throwing.
+            DateTime selectedDate = DateTime.Parse(string.Format("{0} {1}", dpTime.SelectedDate.GetValueOrDefault().ToString("yyyy-MM-dd"), txtTime.Text));
             OnClosed(false, selectedDate);
         }
         /// <summary>
