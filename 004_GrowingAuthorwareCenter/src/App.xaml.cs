@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Windows;
 using Growing.AuthorwareCenter.Models;
 using Growing.AuthorwareCenter.Views;
+using Growing.AuthorwareCenter.Views.ImportExportViews;
 using Growing.AuthorwareCore;
 using Growing.AuthorwareCore.Helpers;
 
@@ -57,6 +59,15 @@ namespace Growing.AuthorwareCenter
                 switch (args.Type)
                 {
                     case StartArguments.PlayType:
+                        if (File.Exists(args.Arg))
+                        {
+                            // An offline lesson (006 passes its cached .ga package): imported as the
+                            // editor imports one, then played without the server.
+                            var import = new ImportWindow(args.Arg);
+                            import.ImportComplated += (s, doc) => { var player = new PlayerWindow(doc); MainWindow = player; player.Show(); player.Play(0); };
+                            window = import;
+                            break;
+                        }
                         window = new PlayerWindow(args.CoursewareId, args.ClassId, args.TeacherId, args.UserAccount, args.SchoolId, ConfigBase.CacheDirectory, args.Token);
                         break;
                     case StartArguments.EditType:

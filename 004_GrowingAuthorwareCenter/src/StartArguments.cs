@@ -7,7 +7,8 @@ namespace Growing.AuthorwareCenter
     /// The command line ConfigBase.StartAuthorware writes:
     /// &lt;type&gt; &lt;coursewareId&gt; &lt;hostWindowHandle&gt; &lt;processName&gt; &lt;teacherId&gt; &lt;userAccount&gt;
     /// &lt;schoolId&gt; &lt;classId&gt; &lt;cacheDir&gt; &lt;softApiWebSite&gt; &lt;token&gt; [&lt;arg&gt;].
-    /// type 0 edits a cloud courseware, 1 plays it (a lesson), 2 makes a new one. No arguments:
+    /// type 0 edits a cloud courseware, 1 plays it (a lesson; arg, when given, is the path of an
+    /// offline .ga package to play from), 2 makes a new one. No arguments:
     /// the editor on a new courseware, run on its own.
     /// </summary>
     public class StartArguments

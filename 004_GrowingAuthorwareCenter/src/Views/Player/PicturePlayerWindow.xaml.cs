@@ -56,6 +56,17 @@ namespace Growing.AuthorwareCenter.Views.Player
             image.GImageUrl = iUrl;
         }
 
+        /// <summary>
+        /// Shows a picture by its web address or file path (the share library's photo player form the plug-ins call).
+        /// </summary>
+        public void PlayImage(string url)
+        {
+            if (!string.IsNullOrEmpty(url))
+            {
+                image.GImageUrl = url;
+            }
+        }
+
         public void SetRotateAngle(double angle)
         {
             // Assumes the XAML sets a RotateTransform on the image; any other transform makes the
