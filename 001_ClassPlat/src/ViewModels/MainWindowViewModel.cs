@@ -195,6 +195,10 @@ namespace ClassPlat.ViewModels
         /// 辅助点击事件
         /// </summary>
         private bool isClick = true;
+        /// <summary>
+        /// 已确认退出（主窗口关闭时登录窗口随之关闭，不再弹出退出提示）
+        /// </summary>
+        private bool isExiting = false;
 
         # region 网络状态检测声明
 
@@ -1408,9 +1412,8 @@ namespace ClassPlat.ViewModels
                     if (t1.Result != null)
                     {
                         ConfigBase.CurrentSemester = (SemesterModel)t1.Result.Vaule;
-                        // ucStudentInfoShow is created only in GetStudentInfo, so a class switch
-                        // before any semester was loaded reaches this line with a null control.
-                        ucStudentInfoShow.ReLoadStudentInfo();
+                        // GetStudentInfo creates the control when no semester was loaded before.
+                        GetStudentInfo();
                     }
                 }));
                 return t1.Result;
@@ -1449,7 +1452,7 @@ namespace ClassPlat.ViewModels
                         if (!t.Result.IsSameWithCache)
                         {
                             ConfigBase.CurrentSemester = (SemesterModel)t.Result.Vaule;
-                            ucStudentInfoShow.ReLoadStudentInfo();
+                            GetStudentInfo();
                         }
                     }
                 }));
@@ -1491,16 +1494,17 @@ namespace ClassPlat.ViewModels
         /// <param name="e"></param>
         private void loginWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // The login window can close only after a successful login; any other close is
-            // cancelled and replaced by the exit prompt from CloseWindow.
-            if (ConfigBase.IsLogin)
+            // The login window can close only after a successful login or once the exit is
+            // confirmed; any other close is cancelled and replaced by the exit prompt from CloseWindow.
+            if (ConfigBase.IsLogin || isExiting)
             {
                 e.Cancel = false;
             }
             else
             {
                 e.Cancel = true;
-                CloseWindow();
+                // Prompted after this handler returns, so the main window is not closed while the login window is closing.
+                mainWindow.Dispatcher.BeginInvoke(new Action(CloseWindow));
             }
         }
 
@@ -1731,6 +1735,7 @@ namespace ClassPlat.ViewModels
                 // Removes the upload and download message handlers registered in the constructor
                 // before the window closes.
                 Messenger.Default.Unregister(this);
+                isExiting = true;
                 mainWindow.Close();
             }
         }

@@ -47,7 +47,8 @@ namespace ClassPlat.Views
             // calling this more than once gives several Close calls.
             var storyboard = (System.Windows.Media.Animation.Storyboard)this.FindResource("StoryboardWinClose");
             storyboard.Completed += new EventHandler(closeStoryboard_Completed);
-            storyboard.Begin();
+            // The storyboard targets "window" by name, which resolves only in this window's name scope.
+            storyboard.Begin(this);
         }
         /// <summary>
         /// 窗体关闭动画执行完毕后，会触发此方法

@@ -123,7 +123,7 @@ namespace ClassPlat.Views
             timer.Stop();
             Storyboard closeStoryboard = this.FindResource("StoryboardWinClose") as Storyboard;
             closeStoryboard.Completed += closeStoryboard_Completed;
-            closeStoryboard.Begin();
+            closeStoryboard.Begin(this);
         }
 
         private void closeStoryboard_Completed(object sender, EventArgs e)
