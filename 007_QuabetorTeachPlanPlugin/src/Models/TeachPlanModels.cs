@@ -210,6 +210,9 @@ namespace Quabetor.TeachPlanPlugin.Models
     public class RecordListModel : ObservableObject
     {
         public string Id { get; set; }
+        public string TeacherName { get; set; }
+        public DateTime AddDate { get; set; }
+        public string Content { get; set; }
         private string appraiseCountStr;
         public string AppraiseCountStr { get { return appraiseCountStr; } set { Set(ref appraiseCountStr, value); } }
         public int AppraiseStudentNum { get; set; }

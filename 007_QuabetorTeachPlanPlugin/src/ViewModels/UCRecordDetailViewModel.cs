@@ -66,7 +66,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             var photo = x as PhotoModel;
             var photoPlayer = new Growing.AuthorwareCenter.Views.Player.PicturePlayerWindow();
             photoPlayer.Owner = Window.GetWindow(ucRecordDetail);
-            photoPlayer.Play(photo.PhotoPath);
+            photoPlayer.PlayImage(photo.PhotoPath);
             photoPlayer.ShowDialog();
         });
 
