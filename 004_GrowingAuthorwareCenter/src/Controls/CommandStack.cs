@@ -43,33 +43,31 @@ namespace Growing.AuthorwareCenter.Controls
         public void Undo()
         {
             if (!CanUndo) return;
-            CommandItem item = _undoStack.Pop();
-            _disableChangeTracking = true;
-            try
-            {
-                item.Undo();
-            }
-            finally
-            {
-                _disableChangeTracking = false;
-            }
-            _redoStack.Push(item);
+            Move(_undoStack, _redoStack, item => item.Undo());
         }
 
         public void Redo()
         {
             if (!CanRedo) return;
-            CommandItem item = _redoStack.Pop();
+            Move(_redoStack, _undoStack, item => item.Redo());
+        }
+
+        /// <summary>
+        /// Runs the top item of one stack, without recording what it changes, and moves it onto the other.
+        /// </summary>
+        private void Move(Stack<CommandItem> from, Stack<CommandItem> to, Action<CommandItem> run)
+        {
+            CommandItem item = from.Pop();
             _disableChangeTracking = true;
             try
             {
-                item.Redo();
+                run(item);
             }
             finally
             {
                 _disableChangeTracking = false;
             }
-            _undoStack.Push(item);
+            to.Push(item);
         }
 
         /// <summary>

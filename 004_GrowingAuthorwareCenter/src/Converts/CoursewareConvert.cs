@@ -141,10 +141,6 @@ namespace Growing.AuthorwareCenter.Converts
                 var model = new PageTextModel
                 {
                     Id = text.ID,
-                    ShapeData = text.Data == null ? string.Empty : text.Data.ToString(CultureInfo.InvariantCulture),
-                    FillColor = ColorText(text.Fill),
-                    StrokeColor = ColorText(text.Stroke),
-                    StrokeThickness = text.StrokeThickness,
                     FontColor = ColorText(text.Foreground),
                     FontFamily = text.FontFamily == null ? null : text.FontFamily.Source,
                     FontSize = text.FontSize,
@@ -155,6 +151,7 @@ namespace Growing.AuthorwareCenter.Converts
                     TextContent = text.Text,
                     VoicePath = FindServerPath(files, UploadTypes.文字语音, text.ID)
                 };
+                SetOutline(model, text.Data, text.Fill, text.Stroke, text.StrokeThickness);
                 SetPlacement(model, element, groupId);
                 page.TextList.Add(model);
             }
@@ -164,12 +161,9 @@ namespace Growing.AuthorwareCenter.Converts
                 var model = new PageShapeModel
                 {
                     Id = shape.ID,
-                    ShapeData = shape.Data == null ? string.Empty : shape.Data.ToString(CultureInfo.InvariantCulture),
-                    FillColor = ColorText(shape.Fill),
-                    StrokeColor = ColorText(shape.Stroke),
-                    StrokeThickness = shape.StrokeThickness,
                     StrokeStyle = shape.StrokeDashArray == null ? string.Empty : shape.StrokeDashArray.ToString(CultureInfo.InvariantCulture)
                 };
+                SetOutline(model, shape.Data, shape.Fill, shape.Stroke, shape.StrokeThickness);
                 SetPlacement(model, element, groupId);
                 page.ShapeList.Add(model);
             }
@@ -203,6 +197,17 @@ namespace Growing.AuthorwareCenter.Converts
                     page.PageFileList.Add(model);
                 }
             }
+        }
+
+        /// <summary>
+        /// The outline a shape and a text box both carry.
+        /// </summary>
+        private static void SetOutline(PageShapeModel model, Geometry data, Brush fill, Brush stroke, double strokeThickness)
+        {
+            model.ShapeData = data == null ? string.Empty : data.ToString(CultureInfo.InvariantCulture);
+            model.FillColor = ColorText(fill);
+            model.StrokeColor = ColorText(stroke);
+            model.StrokeThickness = strokeThickness;
         }
 
         private static void SetPlacement(PageElementModel model, Element element, string groupId)

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Net;
 using System.Windows;
+using System.Windows.Controls;
 
 namespace Growing.AuthorwareCenter.Views
 {
@@ -115,6 +116,15 @@ namespace Growing.AuthorwareCenter.Views
         }
 
         private void OnProgress(object sender, ProgressChangedEventArgs e)
+        {
+            ShowProgress(e, txtName, progressTotal, txtTotal, progressFile);
+        }
+
+        /// <summary>
+        /// Shows a transfer's progress (also FileUploadWindow's): a report with a file name starts
+        /// that file and moves the total, one without moves the current file's bar.
+        /// </summary>
+        internal static void ShowProgress(ProgressChangedEventArgs e, TextBlock txtName, ProgressBar progressTotal, TextBlock txtTotal, ProgressBar progressFile)
         {
             if (e.UserState != null)
             {

@@ -133,17 +133,7 @@ namespace Growing.AuthorwareCenter.Views
 
         private void OnProgress(object sender, ProgressChangedEventArgs e)
         {
-            if (e.UserState != null)
-            {
-                txtName.Text = e.UserState.ToString();
-                progressTotal.Value = e.ProgressPercentage;
-                txtTotal.Text = string.Format("{0}%", e.ProgressPercentage);
-                progressFile.Value = 0;
-            }
-            else
-            {
-                progressFile.Value = e.ProgressPercentage;
-            }
+            FileDownloadWindow.ShowProgress(e, txtName, progressTotal, txtTotal, progressFile);
         }
 
         private void OnWorkCompleted(object sender, RunWorkerCompletedEventArgs e)
