@@ -5,12 +5,13 @@ namespace ClassPlat.Views
 {
     /// <summary>
     /// PasswordBox.Password cannot be bound; this attached property carries it both ways.
+    /// The default is null so that the first bound value (often "") is a change and hooks PasswordChanged.
     /// </summary>
     public static class PasswordBoxHelper
     {
         public static readonly DependencyProperty BoundPasswordProperty =
             DependencyProperty.RegisterAttached("BoundPassword", typeof(string), typeof(PasswordBoxHelper),
-                new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnBoundPasswordChanged));
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnBoundPasswordChanged));
 
         public static string GetBoundPassword(DependencyObject d)
         {

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Text;
 
@@ -46,14 +45,13 @@ namespace Growing.AuthorwareCore.Helpers
         }
 
         /// <summary>
-        /// 打开日志目录
+        /// 初始化日志模块 (creates the log folder)
         /// </summary>
         public static void Open()
         {
             try
             {
                 Directory.CreateDirectory(LogDirectory);
-                Process.Start(new ProcessStartInfo(LogDirectory) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
