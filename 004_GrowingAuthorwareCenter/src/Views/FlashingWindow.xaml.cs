@@ -25,7 +25,7 @@ namespace Growing.AuthorwareCenter.Views
         public void Flashing()
         {
             Show();
-            storyboard.Begin();
+            storyboard.Begin(this);
         }
 
         private void Storyboard_Completed(object sender, EventArgs e)

@@ -3124,7 +3124,7 @@ namespace Growing.AuthorwareCenter.Views
             // The pulse animation plays only on additions, never on removals.
             if (count > 0)
             {
-                sb.Begin();
+                sb.Begin(this);
             }
         }
 

@@ -757,14 +757,14 @@ namespace Growing.AuthorwareCenter.Views
         {
             btnCamera.Text = Application.Current.Resources["Recording"].ToString();
 
-            (Resources["StoryboardRecording"] as Storyboard).Begin();
+            (Resources["StoryboardRecording"] as Storyboard).Begin(this, true);
         }
 
         void CameraWindow_RecordCompleted(object sender)
         {
             btnCamera.Text = Application.Current.Resources["Camera"].ToString();
 
-            (Resources["StoryboardRecording"] as Storyboard).Stop();
+            (Resources["StoryboardRecording"] as Storyboard).Stop(this);
         }
 
         /// <summary>
@@ -2551,6 +2551,8 @@ namespace Growing.AuthorwareCenter.Views
             Canvas.SetLeft(wrapPanelPages.Children[1], 0);
             Canvas.SetLeft(wrapPanelPages.Children[2], canvasPageContent.ActualWidth);
             //左面，删除第零个元素
+            // A dropped page lets go of its slide, so a later page can present it again.
+            (wrapPanelPages.Children[0] as UCPage).DataContext = null;
             wrapPanelPages.Children.RemoveAt(0);
             //新建元素，放置到原来右面开始的位置  
             UCPage second = new UCPage(Document);
@@ -2576,6 +2578,8 @@ namespace Growing.AuthorwareCenter.Views
             Canvas.SetLeft(wrapPanelPages.Children[0], canvasPageContent.ActualWidth);
             Canvas.SetLeft(wrapPanelPages.Children[1], canvasPageContent.ActualWidth * 2);
             //右面，删除第二个元素  
+            // A dropped page lets go of its slide, so a later page can present it again.
+            (wrapPanelPages.Children[wrapPanelPages.Children.Count - 1] as UCPage).DataContext = null;
             wrapPanelPages.Children.RemoveAt(wrapPanelPages.Children.Count - 1);
             //新建元素，放置到原来左面开始的位置  
             UCPage first = new UCPage(Document);
@@ -2605,6 +2609,8 @@ namespace Growing.AuthorwareCenter.Views
                 if (Index > 0)
                 {
                     onePage.DataContext = document.Slides[Index - 1];
+                    // A page hidden at either end shows again once a jump gives it a slide.
+                    onePage.Visibility = Visibility.Visible;
                     onePage.LoadAllResource();
                 }
                 else
@@ -2631,6 +2637,7 @@ namespace Growing.AuthorwareCenter.Views
                 if (Index < document.Slides.Count - 1)
                 {
                     threePage.DataContext = document.Slides[Index + 1];
+                    threePage.Visibility = Visibility.Visible;
                     threePage.LoadAllResource();
                 }
                 else
