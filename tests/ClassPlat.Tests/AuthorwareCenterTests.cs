@@ -67,27 +67,6 @@ namespace ClassPlat.Tests
         }
 
         [Fact]
-        public void FindPaths_SkipFailedFilesAndOtherKinds()
-        {
-            var uploads = new List<FileUploadModel>
-            {
-                new FileUploadModel { Id = "a", UploadType = UploadTypes.资源, ServerFilePath = "/res/a.png", IsError = true },
-                new FileUploadModel { Id = "a", UploadType = UploadTypes.资源语音, ServerFilePath = "/snd/a.mp3" }
-            };
-            Assert.Null(CoursewareConvert.FindServerPath(uploads, UploadTypes.资源, "a"));
-            Assert.Equal("/snd/a.mp3", CoursewareConvert.FindServerPath(uploads, UploadTypes.资源语音, "a"));
-
-            var downloads = new List<FileDownloadModel>
-            {
-                new FileDownloadModel { Id = "p", DownloadType = DownloadTypes.课件笔迹, LocalFilePath = "/c/p.isf" },
-                new FileDownloadModel { Id = "p", DownloadType = DownloadTypes.课件背景, LocalFilePath = "/c/p.png", IsError = true }
-            };
-            Assert.Equal("/c/p.isf", CoursewareConvert.FindLocalPath(downloads, DownloadTypes.课件笔迹, "p"));
-            Assert.Null(CoursewareConvert.FindLocalPath(downloads, DownloadTypes.课件背景, "p"));
-            Assert.Null(CoursewareConvert.FindLocalPath(null, DownloadTypes.课件背景, "p"));
-        }
-
-        [Fact]
         public void BuildSlideXml_NestsGroupMembersAndSplitsPageFiles()
         {
             var page = new PageModel

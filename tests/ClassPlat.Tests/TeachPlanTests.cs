@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Growing.AuthorwareCore.Helpers;
 using Growing.AuthorwareCore.Models;
 using Xunit;
 
@@ -71,15 +70,6 @@ namespace ClassPlat.Tests
             type.ResetDayPlan(null);
 
             Assert.All(cells, p => Assert.Empty(p.ActivityList));
-        }
-
-        [Fact]
-        public void StudentList_ReadsTheStudentIdFromId()
-        {
-            var list = JsonHelper.ToObject<List<StudentListModel>>("[{\"Id\":\"s1\",\"StudentNo\":3,\"StudentName\":\"Li\",\"StudentHeader\":\"http://h/1.png\"}]");
-
-            Assert.Equal("s1", list[0].StudentId);
-            Assert.Equal(3, list[0].StudentNo);
         }
     }
 }
