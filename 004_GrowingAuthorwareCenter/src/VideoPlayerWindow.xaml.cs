@@ -228,11 +228,11 @@ namespace Growing.AuthorwareCenter
                 {
                     this.Dispatcher.BeginInvoke((Action)(() =>
                     {
-                        var imgPath = "../../Themes/Images/6-7-5.png";
+                        var imgPath = "/Growing.AuthorwareCenter;component/Themes/Images/6-7-5.png";
                         // Volume 0 shows the muted icon; any other level shows the normal one.
                         if (this.control.SourceProvider.MediaPlayer.Audio.Volume == 0)
                         {
-                            imgPath = "../../Themes/Images/6-7-5-1.png";
+                            imgPath = "/Growing.AuthorwareCenter;component/Themes/Images/6-7-5-1.png";
                         }
                         this.imgVolume.Source = new BitmapImage(new Uri(imgPath, UriKind.Relative));
                     }));

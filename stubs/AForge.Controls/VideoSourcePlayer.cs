@@ -50,24 +50,11 @@ namespace AForge.Controls
             }
         }
 
-        public bool IsRunning
-        {
-            get { return videoSource != null && videoSource.IsRunning; }
-        }
-
         public void Start()
         {
             if (videoSource != null)
             {
                 videoSource.Start();
-            }
-        }
-
-        public void Stop()
-        {
-            if (videoSource != null)
-            {
-                videoSource.Stop();
             }
         }
 

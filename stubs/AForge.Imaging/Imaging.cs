@@ -33,16 +33,13 @@ namespace AForge.Imaging
             return image;
         }
 
-        /// <summary>Bytes per pixel of the formats the filters accept (8bpp gray, 24bpp, 32bpp).</summary>
+        /// <summary>Bytes per pixel of the formats the filters accept (8bpp gray, 24bpp).</summary>
         internal static int BytesPerPixel(PixelFormat format)
         {
             switch (format)
             {
                 case PixelFormat.Format8bppIndexed: return 1;
                 case PixelFormat.Format24bppRgb: return 3;
-                case PixelFormat.Format32bppRgb:
-                case PixelFormat.Format32bppArgb:
-                case PixelFormat.Format32bppPArgb: return 4;
                 default: throw new ArgumentException("Unsupported pixel format of the source image.");
             }
         }

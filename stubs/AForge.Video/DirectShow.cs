@@ -14,12 +14,6 @@ namespace AForge.Video.DirectShow
 
     public class FilterInfo
     {
-        public FilterInfo(string monikerString)
-        {
-            MonikerString = monikerString;
-            Name = monikerString;
-        }
-
         public string Name { get; private set; }
 
         public string MonikerString { get; private set; }
@@ -31,22 +25,11 @@ namespace AForge.Video.DirectShow
         public FilterInfoCollection(Guid category)
         {
         }
-
-        public FilterInfo this[int index]
-        {
-            get { return (FilterInfo)InnerList[index]; }
-        }
     }
 
     public class VideoCapabilities
     {
-        public Size FrameSize { get; set; }
-
-        public int AverageFrameRate { get; set; }
-
-        public int MaximumFrameRate { get; set; }
-
-        public int BitCount { get; set; }
+        public Size FrameSize { get; private set; }
     }
 
     /// <summary>A camera by moniker; without DirectShow it reports no capabilities and never delivers a frame.</summary>
@@ -54,15 +37,10 @@ namespace AForge.Video.DirectShow
     {
         public VideoCaptureDevice(string deviceMoniker)
         {
-            Source = deviceMoniker;
             VideoCapabilities = new VideoCapabilities[0];
         }
 
         public event NewFrameEventHandler NewFrame;
-
-        public string Source { get; private set; }
-
-        public bool IsRunning { get; private set; }
 
         public VideoCapabilities[] VideoCapabilities { get; private set; }
 
@@ -70,22 +48,18 @@ namespace AForge.Video.DirectShow
 
         public void Start()
         {
-            IsRunning = true;
         }
 
         public void SignalToStop()
         {
-            IsRunning = false;
         }
 
         public void WaitForStop()
         {
-            IsRunning = false;
         }
 
         public void Stop()
         {
-            IsRunning = false;
         }
     }
 }

@@ -7,18 +7,10 @@ namespace AForge.Video.VFW
 {
     public class AVIWriter : IDisposable
     {
-        public AVIWriter()
-            : this("DIB ")
-        {
-        }
-
         /// <param name="codec">four-character code of the encoder, e.g. "XVID"</param>
         public AVIWriter(string codec)
         {
-            Codec = codec;
         }
-
-        public string Codec { get; private set; }
 
         public void Open(string fileName, int width, int height)
         {

@@ -20,16 +20,10 @@ namespace AForge.Video
     {
         event NewFrameEventHandler NewFrame;
 
-        string Source { get; }
-
-        bool IsRunning { get; }
-
         void Start();
 
         void SignalToStop();
 
         void WaitForStop();
-
-        void Stop();
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for EJiang.CustomControlLibrary's controls (outside library): thin subclasses of the WPF controls they stand for,
 // so the XAML (assembly=EJiang.CustomControlLibrary) and the code that casts to them work; the original's skins are not reproduced.
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
@@ -39,16 +38,12 @@ namespace EJiang.CustomControlLibrary
     {
     }
 
-    /// <summary>Busy indicator of the platform shell: an indeterminate progress bar, centred unless the XAML says otherwise.</summary>
+    /// <summary>Busy indicator of the platform shell: an indeterminate progress bar.</summary>
     public class EJiangProgressBar : ProgressBar
     {
         public EJiangProgressBar()
         {
             IsIndeterminate = true;
-            Width = 200;
-            Height = 8;
-            HorizontalAlignment = HorizontalAlignment.Center;
-            VerticalAlignment = VerticalAlignment.Center;
         }
     }
 

@@ -23,9 +23,7 @@ namespace EJiang.CustomControlLibrary
     {
         None,
         OK,
-        Cancel,
-        Yes,
-        No
+        Yes
     }
 
     public static class EJiangMessageBox
@@ -52,19 +50,9 @@ namespace EJiang.CustomControlLibrary
             MessageBoxResult result = owner != null
                 ? MessageBox.Show(owner, messageBoxText, caption ?? string.Empty, wpfButton, wpfImage)
                 : MessageBox.Show(messageBoxText, caption ?? string.Empty, wpfButton, wpfImage);
-            switch (result)
-            {
-                case MessageBoxResult.OK:
-                    return EJiangMessageBoxResult.OK;
-                case MessageBoxResult.Cancel:
-                    return EJiangMessageBoxResult.Cancel;
-                case MessageBoxResult.Yes:
-                    return EJiangMessageBoxResult.Yes;
-                case MessageBoxResult.No:
-                    return EJiangMessageBoxResult.No;
-                default:
-                    return EJiangMessageBoxResult.None;
-            }
+            // Callers only test for OK and Yes; Cancel, No and a closed box give None.
+            return result == MessageBoxResult.OK ? EJiangMessageBoxResult.OK
+                : result == MessageBoxResult.Yes ? EJiangMessageBoxResult.Yes : EJiangMessageBoxResult.None;
         }
     }
 }

@@ -27,19 +27,9 @@ namespace GongSolutions.Wpf.DragDrop
         public static readonly DependencyProperty DropHandlerProperty =
             DependencyProperty.RegisterAttached("DropHandler", typeof(IDropTarget), typeof(DragDrop));
 
-        public static bool GetIsDragSource(UIElement target)
-        {
-            return (bool)target.GetValue(IsDragSourceProperty);
-        }
-
         public static void SetIsDragSource(UIElement target, bool value)
         {
             target.SetValue(IsDragSourceProperty, value);
-        }
-
-        public static bool GetIsDropTarget(UIElement target)
-        {
-            return (bool)target.GetValue(IsDropTargetProperty);
         }
 
         public static void SetIsDropTarget(UIElement target, bool value)

@@ -34,7 +34,7 @@ namespace GongSolutions.Wpf.DragDrop
             Data = SourceItem;
         }
 
-        public object Data { get; set; }
+        public object Data { get; private set; }
 
         public Point DragStartPosition { get; private set; }
 

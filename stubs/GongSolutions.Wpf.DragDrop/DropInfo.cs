@@ -1,6 +1,5 @@
 // Stand-in for GongSolutions.Wpf.DragDrop (old 0.1 API): the drop state handed to IDropTarget (Data, TargetItem, VisualTarget, DragInfo, Effects, DropTargetAdorner).
 using System;
-using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -20,8 +19,6 @@ namespace GongSolutions.Wpf.DragDrop
             DependencyObject origin = e.OriginalSource as DependencyObject;
             if (itemsControl != null)
             {
-                TargetCollection = itemsControl.ItemsSource ?? itemsControl.Items;
-                InsertIndex = itemsControl.Items.Count;
                 UIElement container = origin is Visual ? ItemsControl.ContainerFromElement(itemsControl, origin) as UIElement : null;
                 if (container != null)
                 {
@@ -31,9 +28,6 @@ namespace GongSolutions.Wpf.DragDrop
                     {
                         TargetItem = container;
                     }
-                    int index = itemsControl.ItemContainerGenerator.IndexFromContainer(container);
-                    Point inItem = e.GetPosition(container);
-                    InsertIndex = inItem.Y > container.RenderSize.Height / 2 ? index + 1 : index;
                 }
             }
         }
@@ -49,10 +43,6 @@ namespace GongSolutions.Wpf.DragDrop
         public Type DropTargetAdorner { get; set; }
 
         public DragDropEffects Effects { get; set; }
-
-        public int InsertIndex { get; private set; }
-
-        public IEnumerable TargetCollection { get; private set; }
 
         public object TargetItem { get; private set; }
 

@@ -20,7 +20,7 @@ namespace Vlc.DotNet.Wpf
         public VlcMediaPlayer MediaPlayer { get; private set; }
 
         /// <summary>Creates the player; may be called from any thread.</summary>
-        public void CreatePlayer(DirectoryInfo vlcLibDirectory, params string[] options)
+        public void CreatePlayer(DirectoryInfo vlcLibDirectory)
         {
             if (MediaPlayer == null)
             {

@@ -25,13 +25,6 @@ namespace Vlc.DotNet.Core
 
     public class VlcMediaPlayerTimeChangedEventArgs : EventArgs
     {
-        public VlcMediaPlayerTimeChangedEventArgs(long newTime)
-        {
-            NewTime = newTime;
-        }
-
-        /// <summary>Position in milliseconds.</summary>
-        public long NewTime { get; private set; }
     }
 
     public class VlcMediaPlayerAudioVolumeEventArgs : EventArgs
@@ -74,7 +67,7 @@ namespace Vlc.DotNet.Core
             element.MediaEnded += (sender, e) => StopPlayback();
             element.MediaFailed += (sender, e) => StopPlayback();
             timer = new DispatcherTimer(DispatcherPriority.Background, element.Dispatcher) { Interval = TimeSpan.FromMilliseconds(250) };
-            timer.Tick += (sender, e) => TimeChanged?.Invoke(this, new VlcMediaPlayerTimeChangedEventArgs(Time));
+            timer.Tick += (sender, e) => TimeChanged?.Invoke(this, new VlcMediaPlayerTimeChangedEventArgs());
         }
 
         public event EventHandler<VlcMediaPlayerMediaChangedEventArgs> MediaChanged;
@@ -117,7 +110,7 @@ namespace Vlc.DotNet.Core
             Play(new Uri(file.FullName));
         }
 
-        public void Play(Uri uri)
+        private void Play(Uri uri)
         {
             Invoke(() =>
             {
@@ -145,11 +138,6 @@ namespace Vlc.DotNet.Core
                 Element.Pause();
                 timer.Stop();
             });
-        }
-
-        public void Stop()
-        {
-            Invoke(StopPlayback);
         }
 
         public void Dispose()

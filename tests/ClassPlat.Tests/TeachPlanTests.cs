@@ -7,7 +7,7 @@ using Xunit;
 namespace ClassPlat.Tests
 {
     /// <summary>
-    /// 007 teaching plan: the week timetable cells (ActivityTypeModel.SetDayPlan/ResetDayPlan) and the student list wire format.
+    /// 007 teaching plan: the week timetable cells (ActivityTypeModel.SetDayPlan/ResetDayPlan).
     /// </summary>
     public class TeachPlanTests
     {

@@ -26,7 +26,6 @@ using GraffitiboardWindow = Growing.AuthorwareCenter.Views.GraffitiboardWindow;
 using CameraWindow = Growing.AuthorwareCenter.Views.CameraWindow;
 using IxroVo.ResourceCenterPlugin.Views;
 using EJiang.SharePluginLibrary.Models;
-using Growing.AuthorwareCore.Helpers;
 using IxroVo.ClassAlbumPlugin.Views;
 using Quabetor.TeachPlanPlugin.Views;
 using IxroVo.DrawBookPlugin.Views;

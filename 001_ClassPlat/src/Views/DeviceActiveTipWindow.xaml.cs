@@ -8,17 +8,9 @@ namespace ClassPlat.Views
     /// </summary>
     public partial class DeviceActiveTipWindow : Window
     {
-        private string teacherId;
-
-        public DeviceActiveTipWindow()
+        public DeviceActiveTipWindow(string iTeacherId)
         {
             InitializeComponent();
-        }
-
-        public DeviceActiveTipWindow(string iTeacherId)
-            : this()
-        {
-            teacherId = iTeacherId;
             // The hardware code is the DeviceId the login sent; the administrator activates it.
             txtDeviceId.Text = ComputerHelper.GetHardwareCode();
         }

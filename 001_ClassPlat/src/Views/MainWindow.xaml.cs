@@ -10,7 +10,6 @@ using System.Windows.Interop;
 using System.Windows.Shapes;
 using Growing.AuthorwareCore.Helpers;
 using Growing.AuthorwareCore;
-using Growing.AuthorwareCore.Helpers;
 using Quabetor.CoursewareLibPlugin.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
 using Quabetor.CoursewareLibPlugin.Models;

@@ -17,14 +17,6 @@ namespace ClassPlat.Views
             InitializeComponent();
         }
 
-        protected void OnConnectStateChanged(string state)
-        {
-            if (ConnectStateChanged != null)
-            {
-                ConnectStateChanged(this, state);
-            }
-        }
-
         protected override void OnClosing(CancelEventArgs e)
         {
             // Closed only with its owner; a user close just hides it so it can be shown again.

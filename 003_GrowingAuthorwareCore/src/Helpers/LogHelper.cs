@@ -14,7 +14,7 @@ namespace Growing.AuthorwareCore.Helpers
         /// <summary>
         /// 日志目录
         /// </summary>
-        public static string LogDirectory
+        private static string LogDirectory
         {
             get { return Path.Combine(ConfigBase.CacheDirectory, ConfigBase.PlatName, "Log"); }
         }
@@ -22,7 +22,7 @@ namespace Growing.AuthorwareCore.Helpers
         /// <summary>
         /// 当天的日志文件
         /// </summary>
-        public static string LogFilePath
+        private static string LogFilePath
         {
             get { return Path.Combine(LogDirectory, DateTime.Now.ToString("yyyyMMdd") + ".log"); }
         }

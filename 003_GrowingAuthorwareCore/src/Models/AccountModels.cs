@@ -1,5 +1,4 @@
 using System;
-using Newtonsoft.Json;
 
 namespace Growing.AuthorwareCore.Models
 {
@@ -81,7 +80,6 @@ namespace Growing.AuthorwareCore.Models
     public class SemesterModel
     {
         public string SemesterId { get; set; }
-        public string SemesterName { get; set; }
         public DateTime StartDate { get; set; }
         public DateTime EndDate { get; set; }
     }

@@ -84,12 +84,7 @@ namespace Growing.AuthorwareCore.Models
         public bool IsWholeWeek { get; set; }
         public bool IsHomeTask { get; set; }
 
-        private ObservableCollection<ActivityListModel> activityList = new ObservableCollection<ActivityListModel>();
-        public ObservableCollection<ActivityListModel> ActivityList
-        {
-            get { return activityList; }
-            set { activityList = value; }
-        }
+        public ObservableCollection<ActivityListModel> ActivityList { get; } = new ObservableCollection<ActivityListModel>();
     }
 
     /// <summary>
@@ -130,10 +125,8 @@ namespace Growing.AuthorwareCore.Models
         public string ParentId { get; set; }
         public string SenderId { get; set; }
         public string SenderName { get; set; }
-        public string SenderPhoto { get; set; }
         public string ReplyUserName { get; set; }
         public string Content { get; set; }
-        public DateTime AddDate { get; set; }
     }
 
     /// <summary>

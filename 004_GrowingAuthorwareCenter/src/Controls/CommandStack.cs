@@ -18,10 +18,6 @@ namespace Growing.AuthorwareCenter.Controls
 
         public CommandStack(StrokeCollection strokes)
         {
-            if (strokes == null)
-            {
-                throw new ArgumentNullException("strokes");
-            }
             _strokeCollection = strokes;
         }
 

@@ -19,8 +19,6 @@ namespace Growing.AuthorwareCenter.Controls
         {
             InitializeComponent();
             StudentId = studentId;
-            StudentName = studentName;
-            StudentHeader = studentHeader;
             txtName.Text = studentName;
             imgHeader.GImageUrl = studentHeader;
             this.MouseLeftButtonDown += UCStudent_MouseLeftButtonDown;
@@ -29,10 +27,6 @@ namespace Growing.AuthorwareCenter.Controls
         }
 
         public string StudentId { get; private set; }
-
-        public string StudentName { get; private set; }
-
-        public string StudentHeader { get; private set; }
 
         /// <summary>
         /// True once the badge was dragged by hand.

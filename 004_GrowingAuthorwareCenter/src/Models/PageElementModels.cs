@@ -53,8 +53,6 @@ namespace Growing.AuthorwareCenter.Models
         /// Path geometry of the shape (mini-language).
         /// </summary>
         public string ShapeData { get; set; }
-
-        public int ShapeType { get; set; }
     }
 
     public class PageTextModel : PageShapeModel

@@ -1,8 +1,6 @@
 using Growing.AuthorwareCore.Models;
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Linq;
 using GalaSoft.MvvmLight;
 using Newtonsoft.Json;
 
@@ -226,7 +224,6 @@ namespace Quabetor.TeachPlanPlugin.Models
     /// </summary>
     public class HomeTaskStudentModel : ObservableObject
     {
-        public string StudentId { get; set; }
         public string StudentName { get; set; }
         public string HeadPhoto { get; set; }
         public bool IsComplated { get; set; }
@@ -240,7 +237,6 @@ namespace Quabetor.TeachPlanPlugin.Models
     /// </summary>
     public class StudentAppraiseModel
     {
-        public string StudentId { get; set; }
         public string StudentName { get; set; }
         public string StudentHeader { get; set; }
         public string AppraiseContent { get; set; }

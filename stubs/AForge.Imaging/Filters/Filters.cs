@@ -59,10 +59,9 @@ namespace AForge.Imaging.Filters
             int bpp = AImage.BytesPerPixel(image.PixelFormat);
             int stride;
             byte[] bytes = AImage.Read(image, out stride);
-            int channels = bpp == 4 ? 3 : bpp;
             for (int y = 0; y < image.Height; y++)
                 for (int x = 0; x < image.Width; x++)
-                    for (int c = 0; c < channels; c++)
+                    for (int c = 0; c < bpp; c++)
                     {
                         int p = y * stride + x * bpp + c;
                         bytes[p] = (byte)(255 - bytes[p]);
@@ -126,10 +125,9 @@ namespace AForge.Imaging.Filters
             int bpp = AImage.BytesPerPixel(image.PixelFormat), stride, ovStride;
             byte[] src = AImage.Read(image, out stride);
             byte[] ov = AImage.Read(overlayImage, out ovStride);
-            int channels = bpp == 4 ? 3 : bpp;
             for (int y = 0; y < image.Height; y++)
                 for (int x = 0; x < image.Width; x++)
-                    for (int c = 0; c < channels; c++)
+                    for (int c = 0; c < bpp; c++)
                     {
                         int p = y * stride + x * bpp + c;
                         int v = ov[y * ovStride + x * bpp + c] - src[p];

@@ -1,4 +1,4 @@
-// Stand-in for EJiang.SharePluginLibrary.FileHandler.RunCommandUtils (outside library): runs an external program (ffmpeg) and reports its output lines.
+// Stand-in for EJiang.SharePluginLibrary.FileHandler.RunCommandUtils (outside library): runs an external program (ffmpeg) and reports its error output lines.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -25,11 +25,9 @@ namespace EJiang.SharePluginLibrary.FileHandler
             {
                 UseShellExecute = false,
                 CreateNoWindow = !showWindow,
-                RedirectStandardOutput = true,
                 RedirectStandardError = true,
                 WorkingDirectory = string.IsNullOrEmpty(workingDirectory) ? string.Empty : workingDirectory
             };
-            process.OutputDataReceived += (sender, e) => OutputDataReceived?.Invoke(this, e);
             process.ErrorDataReceived += (sender, e) => ErrorDataReceived?.Invoke(this, e);
             lock (AllUtils)
             {
@@ -39,9 +37,6 @@ namespace EJiang.SharePluginLibrary.FileHandler
 
         /// <summary>A value the caller attaches to this run.</summary>
         public object Object1 { get; set; }
-
-        /// <summary>Each line the program writes to standard output (sender is this instance).</summary>
-        public event DataReceivedEventHandler OutputDataReceived;
 
         /// <summary>Each line the program writes to standard error (sender is this instance); ffmpeg reports its progress there.</summary>
         public event DataReceivedEventHandler ErrorDataReceived;
@@ -60,7 +55,6 @@ namespace EJiang.SharePluginLibrary.FileHandler
             }
             try
             {
-                process.BeginOutputReadLine();
                 process.BeginErrorReadLine();
                 process.WaitForExit();
             }

@@ -5,15 +5,12 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using EJiang.SharePluginLibrary.Models;
-using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace EJiang.SharePluginLibrary.ViewModels
 {
-    public class UCFileUploadViewModel : ViewModelBase
+    public class UCFileUploadViewModel
     {
-        private bool isUploading;
-
         public UCFileUploadViewModel()
         {
             UploadGroupList = new ObservableCollection<UploadGroupModel>();
@@ -23,18 +20,8 @@ namespace EJiang.SharePluginLibrary.ViewModels
         /// <summary>The groups waiting in the list.</summary>
         public ObservableCollection<UploadGroupModel> UploadGroupList { get; private set; }
 
-        /// <summary>True while a group is being sent; the shell shows its transfer indicator then.</summary>
-        public bool IsUploading
-        {
-            get { return isUploading; }
-            set
-            {
-                if (Set(ref isUploading, value))
-                {
-                    Messenger.Default.Send(this);
-                }
-            }
-        }
+        /// <summary>True while a group is being sent (never here); the shell shows its transfer indicator then.</summary>
+        public bool IsUploading { get; private set; }
 
         /// <summary>Makes the shell's indicator match the list.</summary>
         public void ReadUploadRecord()
@@ -45,7 +32,6 @@ namespace EJiang.SharePluginLibrary.ViewModels
         public void StopUpload()
         {
             Messenger.Default.Unregister<UploadGroupModel>(this);
-            IsUploading = false;
         }
 
         private void AddUploadGroup(UploadGroupModel group)

@@ -1,8 +1,7 @@
 // Stand-in for EJiang.SharePluginLibrary's music views (outside library): the shell's mini player (its playlist button raises ClickPlaylist),
-// the playlist window and the music plug-in page, built in code over MusicLibViewModel.PlayList (DataContext).
+// the playlist window and the music plug-in page, empty since there are no songs (see MusicLibViewModel).
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
 
 namespace EJiang.SharePluginLibrary.Views
 {
@@ -35,19 +34,10 @@ namespace EJiang.SharePluginLibrary.Views
             Height = 480;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
             ShowInTaskbar = false;
-            ListBox list = new ListBox();
-            list.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("PlayList"));
-            Content = list;
         }
     }
 
     public class UCMusicLibPlugin : UserControl
     {
-        public UCMusicLibPlugin()
-        {
-            ListBox list = new ListBox();
-            list.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("PlayList"));
-            Content = list;
-        }
     }
 }

@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using Path = System.IO.Path;
+using FileResponseModel = Growing.AuthorwareCenter.Models.FileResponseModel;
 
 namespace Quabetor.CoursewareLibPlugin.Views.Detail
 {
