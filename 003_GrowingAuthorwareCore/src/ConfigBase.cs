@@ -165,9 +165,10 @@ namespace Growing.AuthorwareCore
             get { return Path.Combine(PlatDataDirectory, "OfflineCourseware"); }
         }
         /// <summary>
-        /// 用户信息ini文件 (fixed under the application data folder, since it holds CacheRootPath itself)
+        /// 用户信息ini文件 (fixed in the application data folder, since it holds CacheRootPath itself; beside,
+        /// not inside, its &lt;PlatName&gt; folder, which "clear cache" deletes)
         /// </summary>
-        public static string AppUserInfoIniFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), PlatName, "UserInfo.ini");
+        public static string AppUserInfoIniFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), PlatName + "UserInfo.ini");
         /// <summary>
         /// 应用新的缓存根目录: the caches (CacheDirectory) follow it and its data folders are created.
         /// </summary>
@@ -269,7 +270,7 @@ namespace Growing.AuthorwareCore
         /// </code>
         /// hostWindowHandle: decimal HWND of the host's main window (Application.Current.MainWindow,
         /// else owner), for Win32Helper.HostWindowHandle (WM_COPYDATA replies); processName: the host
-        /// process name (ConfigBase.OpenProgressName); teacherId: TeacherId; userAccount: UserAccount;
+        /// process name (Process.GetCurrentProcess().ProcessName); teacherId: TeacherId; userAccount: UserAccount;
         /// schoolId/classId: CurrentClass (else SchoolId/ClassId); cacheDir: CacheDirectory;
         /// softApiWebSite: SoftAPIWebSite; token: APIHelper.JwtToken; arg: arg.ToString(), only when arg is not null.
         /// Empty values are passed as "".

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace ClassPlat.Views
@@ -10,6 +11,21 @@ namespace ClassPlat.Views
         public LoginWindow()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Takes the size and place of its owner (the blurred main window), so nothing behind can be clicked until the login closes.
+        /// </summary>
+        protected override void OnSourceInitialized(EventArgs e)
+        {
+            base.OnSourceInitialized(e);
+            if (Owner == null)
+                return;
+            Left = Owner.Left;
+            Top = Owner.Top;
+            Width = Owner.ActualWidth;
+            Height = Owner.ActualHeight;
+            WindowState = Owner.WindowState == WindowState.Maximized ? WindowState.Maximized : WindowState.Normal;
         }
     }
 }
