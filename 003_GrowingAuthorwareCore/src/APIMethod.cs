@@ -117,6 +117,7 @@ namespace Growing.AuthorwareCore
         public static string AddCourseCopy = @"/api/CourseLib/AddCourseCopy";
         public static string AddCourseGood = @"/api/CourseLib/AddCourseGood";
         public static string AddCoursePublish = @"/api/CourseLib/AddCoursePublish";
+        public static string AddCourseRecord = @"/api/CourseLib/AddCourseRecord";
         public static string AddCourseRecordShare = @"/api/CourseLib/AddCourseRecordShare";
         public static string AddCourseVideo = @"/api/CourseLib/AddCourseVideo";
         public static string AddFollow = @"/api/CourseLib/AddFollow";

@@ -1,6 +1,7 @@
 // Stand-in for EJiang.SharePluginLibrary.Models (outside library): the upload group and file records that the shell caches as JSON and sends to the upload list.
 using System;
 using System.Collections.Generic;
+using GalaSoft.MvvmLight;
 
 namespace EJiang.SharePluginLibrary.Models
 {
@@ -40,7 +41,7 @@ namespace EJiang.SharePluginLibrary.Models
         public string SavePath { get; set; }
     }
 
-    public class UploadGroupModel
+    public class UploadGroupModel : ObservableObject
     {
         public string GroupId { get; set; }
 
@@ -62,6 +63,13 @@ namespace EJiang.SharePluginLibrary.Models
 
         public int UploadTotalCount { get; set; }
 
-        public int UploadedCount { get; set; }
+        private int uploadedCount;
+
+        /// <summary>Files sent so far; the upload list shows it.</summary>
+        public int UploadedCount
+        {
+            get { return uploadedCount; }
+            set { Set(ref uploadedCount, value); }
+        }
     }
 }
