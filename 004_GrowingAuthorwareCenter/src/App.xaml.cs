@@ -35,6 +35,12 @@ namespace Growing.AuthorwareCenter
             Window window;
             if (!args.FromHost)
             {
+                // The server address the platform's settings saved, read as ClassPlat's App reads it.
+                string softUrl = new IniHelper(ConfigBase.AppUserInfoIniFilePath).ReadString("SysConfig", "SoftUrl", string.Empty);
+                if (!string.IsNullOrEmpty(softUrl))
+                {
+                    ConfigBase.SoftAPIWebSite = softUrl;
+                }
                 window = new MainWindow(OpenModes.新建课件, null);
             }
             else

@@ -288,7 +288,10 @@ namespace Growing.AuthorwareCenter.Converts
                 {
                     Slide slide = SerializeHelper.DeserializeSlide(BuildSlideXml(page, files), true);
                     slide.Index = index++;
-                    if (page.BackgroundType == model.BackgroundType && page.Background == model.Background)
+                    // The shared brush serves only when it has its file (the download list fetches the courseware's own
+                    // background for an image, not a scene); else the page's own downloaded background is used.
+                    if (page.BackgroundType == model.BackgroundType && page.Background == model.Background
+                        && (model.BackgroundType == BackgroundColor || common.BrushType == BrushTypes.ImageBrush))
                     {
                         slide.BackgroundBrush = common;
                     }

@@ -212,6 +212,8 @@ namespace Growing.AuthorwareCenter.Views
             // from whichever canvas sent it.
             child.StrokesChanged += inkCanvas_StrokesChanged;
             child.EditingMode = InkCanvasEditingMode.Ink;
+            // The chosen pen, which PenModeOnClick gave every page so far.
+            child.PenMode = ((MultiTouchCanvas)gridContainer.Children[0]).PenMode;
             // Starts at X = 0 so the page is in view and can be animated by the same
             // RenderTransform.X path as the others.
             child.RenderTransform = new TranslateTransform(0, 0);

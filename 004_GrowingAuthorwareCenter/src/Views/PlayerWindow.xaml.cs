@@ -1569,8 +1569,8 @@ namespace Growing.AuthorwareCenter.Views
                 down_pX = point.X;
                 oldX = down_pX;
                 // Capture keeps move and release events coming to the canvas when the pointer
-                // leaves it mid-drag.
-                e.MouseDevice.Capture(canvasPageContent);
+                // leaves it mid-drag; SubTree capture still lets the page's elements get the press and release.
+                e.MouseDevice.Capture(canvasPageContent, CaptureMode.SubTree);
             }
         }
 
@@ -1583,7 +1583,8 @@ namespace Growing.AuthorwareCenter.Views
         {
             if (document.Mode == PresentationMode.Interactive && isDown)
             {
-                e.MouseDevice.Capture(null);
+                // A real swipe ends every capture; a short drag leaves an element's own (a button's press) to its release.
+                if (isMoveSure) e.MouseDevice.Capture(null); else canvasPageContent.ReleaseMouseCapture();
 
                 // After a real swipe the release is marked handled so elements on the page do not
                 // receive it; a short drag still passes it on.
@@ -1626,7 +1627,7 @@ namespace Growing.AuthorwareCenter.Views
             // Leaving the canvas ends the gesture exactly as a release does.
             if (document.Mode == PresentationMode.Interactive && isDown)
             {
-                e.MouseDevice.Capture(null);
+                if (isMoveSure) e.MouseDevice.Capture(null); else canvasPageContent.ReleaseMouseCapture();
 
                 e.Handled = isMoveSure;
 
