@@ -67,7 +67,7 @@ namespace ClassPlat.Tests
         }
 
         [Fact]
-        public void BuildSlideXml_NestsGroupMembersAndSplitsPageFiles()
+        public void BuildSlideXml_NestsGroupMembersSplitsPageFilesAndKeepsAlignmentAndLock()
         {
             var page = new PageModel
             {
@@ -82,6 +82,7 @@ namespace ClassPlat.Tests
                     // Its group is missing: it stays on the page itself.
                     new PageShapeModel { Id = "s2", IsGroup = 1, GroupId = "gone", Width = 10, Height = 10 }
                 },
+                TextList = new List<PageTextModel> { new PageTextModel { Id = "t1", TextAlignment = 2, IsLocked = 1, Width = 80, Height = 20 } },
                 MaterialList = new List<PageMaterialModel>
                 {
                     new PageMaterialModel { Id = "m1", MaterialId = "lib-9", MaterialPath = "http://host/m1.png", VoicePath = "http://host/m1.mp3", Width = 100, Height = 100, ScaleX = 2 }
@@ -104,7 +105,7 @@ namespace ClassPlat.Tests
             Assert.Equal("NaN", slide.Element("Width").Value);
             Assert.Equal("900", slide.Element("Height").Value);
             var top = slide.Element("SlidePart").Elements("Element").ToList();
-            Assert.Equal(new[] { "g1", "s2", "m1", "f-img" }, top.Select(p => p.Element("ID").Value).ToArray());
+            Assert.Equal(new[] { "g1", "s2", "t1", "m1", "f-img" }, top.Select(p => p.Element("ID").Value).ToArray());
 
             XElement group = top[0];
             Assert.Equal("2", group.Element("ElementType").Value);
@@ -119,7 +120,12 @@ namespace ClassPlat.Tests
             // No outline data: the bounding rectangle.
             Assert.Equal("M0,0 L10,0 L10,10 L0,10 Z", orphan.Element("Data").Value);
 
-            XElement material = top[2];
+            // A centred, locked text comes back centred and locked.
+            Assert.Equal("2", top[2].Element("TextAlignment").Value);
+            Assert.Equal("true", top[2].Element("IsLocked").Value);
+            Assert.Equal("false", orphan.Element("IsLocked").Value);
+
+            XElement material = top[3];
             Assert.Equal("1", material.Element("ElementType").Value);
             Assert.Equal("lib-9", material.Element("ServerId").Value);
             Assert.Equal("/c/Materials/m1.png", material.Element("Source").Value);
@@ -128,8 +134,8 @@ namespace ClassPlat.Tests
             Assert.Equal("2", material.Element("ScaleX").Value);
             Assert.Equal("1", material.Element("ScaleY").Value);
 
-            Assert.Equal("3", top[3].Element("ElementType").Value);
-            Assert.Equal("/c/PageResource/f.png", top[3].Element("Source").Value);
+            Assert.Equal("3", top[4].Element("ElementType").Value);
+            Assert.Equal("/c/PageResource/f.png", top[4].Element("Source").Value);
 
             // The video is a resource of the strip and plays from the server.
             XElement resource = slide.Element("ResourceList").Elements("Resource").Single();

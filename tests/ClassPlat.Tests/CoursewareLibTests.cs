@@ -38,7 +38,7 @@ namespace ClassPlat.Tests
             try { Directory.Delete(root, true); } catch { }
         }
 
-        /// <summary>Answers every request on 127.0.0.1 with the given API reply.</summary>
+        /// <summary>Answers every request on 127.0.0.1 with the given API reply ("{id}" stands for the coursewareId asked for).</summary>
         private void Serve(string reply)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -55,7 +55,7 @@ namespace ClassPlat.Tests
                 {
                     HttpListenerContext ctx;
                     try { ctx = listener.GetContext(); } catch { return; }
-                    var bytes = Encoding.UTF8.GetBytes(reply);
+                    var bytes = Encoding.UTF8.GetBytes(reply.Replace("{id}", ctx.Request.QueryString["coursewareId"] ?? string.Empty));
                     ctx.Response.ContentType = "application/json";
                     ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     ctx.Response.Close();
@@ -75,19 +75,28 @@ namespace ClassPlat.Tests
         }
 
         [Fact]
-        public void CacheMessage_WritesPasswordedPackageAndData_AndListsIt()
+        public void CacheMessages_CacheOneAtATime_WritePasswordedPackageAndData_AndListThem()
         {
             const string id = "c0ffee00-0000-0000-0000-000000000001";
-            Serve("{\"ResponseStatus\":1,\"ErrorMessage\":\"\",\"Data\":{\"Id\":\"" + id + "\",\"CoursewareName\":\"Spring\",\"Summary\":\"s\","
+            const string second = "c0ffee00-0000-0000-0000-000000000002";
+            Serve("{\"ResponseStatus\":1,\"ErrorMessage\":\"\",\"Data\":{\"Id\":\"{id}\",\"CoursewareName\":\"Spring\",\"Summary\":\"s\","
                 + "\"TeachPlan\":\"{\\\\rtf1 plan}\",\"AdderId\":\"t1\",\"PageList\":[]}}");
             var offline = new UCOfflineCourseViewModel();
             try
             {
                 var download = Model(id);
+                var next = Model(second);
+                // The second cache may start only once the first has ended.
+                bool overlapped = false;
+                next.PropertyChanged += (s, e) => overlapped |= next.CacheStatus == E_CacheStatus.Cacheing && download.CacheStatus == E_CacheStatus.Cacheing;
                 Messenger.Default.Send(download);
+                Messenger.Default.Send(next);
 
                 string data = Path.Combine(ConfigBase.OfflineCoursewareDirectory, id + ".data");
-                Assert.True(WaitFor(() => download.CacheStatus == E_CacheStatus.Cached && File.Exists(data)));
+                string nextData = Path.Combine(ConfigBase.OfflineCoursewareDirectory, second + ".data");
+                Assert.True(WaitFor(() => download.CacheStatus == E_CacheStatus.Cached && File.Exists(data)
+                    && next.CacheStatus == E_CacheStatus.Cached && File.Exists(nextData)));
+                Assert.False(overlapped);
                 string package = UCOfflineCourseViewModel.GetPackagePath(id);
                 using (var zip = new ZipFile(package))
                 {
@@ -102,7 +111,8 @@ namespace ClassPlat.Tests
                 Assert.False(Directory.Exists(Path.Combine(ConfigBase.OfflineCoursewareDirectory, "~$" + id)));
 
                 offline.LoadData();
-                var listed = Assert.Single(offline.CoursewareList);
+                Assert.Equal(2, offline.CoursewareList.Count);
+                var listed = offline.CoursewareList.Single(t => t.Couseware.Id == id);
                 Assert.Equal(E_CacheStatus.Cached, listed.CacheStatus);
                 Assert.Equal("Spring", listed.Couseware.CoursewareName);
                 Assert.False(offline.IsEmpty);
@@ -138,7 +148,7 @@ namespace ClassPlat.Tests
         }
 
         [Fact]
-        public void LoadData_ListsOnlyDataWithPackage_AndDeleteRemovesBoth()
+        public void LoadData_ListsOnlyDataWithPackage_AndDeleteRemovesPackageUnpackedFolderAndData()
         {
             string dir = ConfigBase.OfflineCoursewareDirectory;
             foreach (var id in new[] { "a", "b" })
@@ -148,6 +158,8 @@ namespace ClassPlat.Tests
                 File.WriteAllText(Path.Combine(dir, id + ".data"), JsonHelper.ToJson(m));
             }
             File.WriteAllBytes(Path.Combine(dir, "a.ga"), new byte[2048]);
+            // The folder the player's import unpacked the package into.
+            Directory.CreateDirectory(Path.Combine(dir, "~$a.ga", "Slides"));
             File.WriteAllText(Path.Combine(dir, "c.data"), "not json");
             File.WriteAllBytes(Path.Combine(dir, "c.ga"), new byte[1]);
 
@@ -161,6 +173,7 @@ namespace ClassPlat.Tests
                 offline.Delete(offline.CoursewareList[0]);
                 Assert.False(File.Exists(Path.Combine(dir, "a.ga")));
                 Assert.False(File.Exists(Path.Combine(dir, "a.data")));
+                Assert.False(Directory.Exists(Path.Combine(dir, "~$a.ga")));
                 Assert.Empty(offline.CoursewareList);
                 Assert.True(offline.IsEmpty);
             }

@@ -148,6 +148,7 @@ namespace Growing.AuthorwareCenter.Converts
                     IsItalic = text.FontStyle == FontStyles.Italic ? 1 : 0,
                     IsUnderLine = HasDecoration(text.TextDecorations, TextDecorationLocation.Underline) ? 1 : 0,
                     IsMiddleLine = HasDecoration(text.TextDecorations, TextDecorationLocation.Strikethrough) ? 1 : 0,
+                    TextAlignment = (int)text.TextAlignment,
                     TextContent = text.Text,
                     VoicePath = FindServerPath(files, UploadTypes.文字语音, text.ID)
                 };
@@ -215,6 +216,7 @@ namespace Growing.AuthorwareCenter.Converts
             model.GroupId = groupId;
             model.IsGroup = string.IsNullOrEmpty(groupId) ? 0 : 1;
             model.IsHidden = element.ShowMaskLayer ? 1 : 0;
+            model.IsLocked = element.IsLocked ? 1 : 0;
             model.LeftX = ZeroIfNaN(Canvas.GetLeft(element));
             model.TopY = ZeroIfNaN(Canvas.GetTop(element));
             model.Width = ZeroIfNaN(element.Width);
@@ -429,7 +431,7 @@ namespace Growing.AuthorwareCenter.Converts
             {
                 var xe = ElementXml(item, 4, item.Id);
                 AddShapeXml(xe, item);
-                xe.Add(new XElement("TextAlignment", 0),
+                xe.Add(new XElement("TextAlignment", item.TextAlignment),
                     new XElement("Text", item.TextContent ?? string.Empty),
                     new XElement("Foreground", ColorOr(item.FontColor, "#FF000000")),
                     new XElement("FontSize", item.FontSize > 0 ? item.FontSize : 12d),
@@ -510,6 +512,7 @@ namespace Growing.AuthorwareCenter.Converts
                 new XElement("IsGroup", item.IsGroup == 1),
                 new XElement("ParentID", item.IsGroup == 1 ? item.GroupId ?? string.Empty : string.Empty),
                 new XElement("ShowMaskLayer", item.IsHidden == 1),
+                new XElement("IsLocked", item.IsLocked == 1),
                 // 0 means the scale was never set.
                 new XElement("ScaleX", item.ScaleX == 0 ? 1d : item.ScaleX),
                 new XElement("ScaleY", item.ScaleY == 0 ? 1d : item.ScaleY),

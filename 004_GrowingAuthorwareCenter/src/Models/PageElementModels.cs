@@ -12,6 +12,8 @@ namespace Growing.AuthorwareCenter.Models
 
         public int IsHidden { get; set; }
 
+        public int IsLocked { get; set; }
+
         public double LeftX { get; set; }
 
         public double TopY { get; set; }
@@ -70,6 +72,11 @@ namespace Growing.AuthorwareCenter.Models
         public int IsUnderLine { get; set; }
 
         public int IsMiddleLine { get; set; }
+
+        /// <summary>
+        /// System.Windows.TextAlignment as a number (0 left, 1 right, 2 centre, 3 justify).
+        /// </summary>
+        public int TextAlignment { get; set; }
 
         public string TextContent { get; set; }
 

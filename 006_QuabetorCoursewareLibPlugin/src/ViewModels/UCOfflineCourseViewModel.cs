@@ -5,7 +5,9 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -61,6 +63,17 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         /// </summary>
         private readonly SynchronizationContext context = SynchronizationContext.Current;
 
+        /// <summary>
+        /// Caches run one at a time, whichever offline view took them (SerializeHelper's relationship list is shared):
+        /// the others wait here in order (E_CacheStatus.Wait). Guarded by itself.
+        /// </summary>
+        private static readonly List<DownloadViewModel> waiting = new List<DownloadViewModel>();
+
+        /// <summary>
+        /// The cache started last; another starts once it has left Wait/Cacheing.
+        /// </summary>
+        private static DownloadViewModel running;
+
         #endregion
 
         #region << 构造函数 >>
@@ -107,13 +120,12 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
 
         #region << 方法 >>
         /// <summary>
-        /// 读取离线课件：每个有课件包的 id.data；正在缓存的课件保留在列表中
+        /// 读取离线课件：每个有课件包的 id.data；正在缓存或等待缓存的课件保留在列表中
         /// </summary>
         public void LoadData()
         {
-            var caching = CoursewareList.Where(t => t.CacheStatus == E_CacheStatus.Cacheing).ToList();
+            var caching = CoursewareList.Where(IsPending).ToList();
             CoursewareList.Clear();
-            long size = 0;
             string dir = ConfigBase.OfflineCoursewareDirectory;
             if (Directory.Exists(dir))
             {
@@ -132,7 +144,6 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                         LogHelper.Error(ex);
                     }
                     if (model == null || model.Couseware == null) continue;
-                    size += new FileInfo(package).Length;
                     CoursewareList.Add(model);
                 }
             }
@@ -140,25 +151,83 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             {
                 CoursewareList.Insert(0, item);
             }
-            CacheSize = string.Format("{0:F1}MB", size / 1024.0 / 1024.0);
+            UpdateCacheSize();
             IsEmpty = CoursewareList.Count == 0;
         }
 
         /// <summary>
-        /// 缓存课件（同一课件正在缓存时不重复开始）
+        /// 离线课件包占用空间: the packages of the cached coursewares listed
+        /// </summary>
+        private void UpdateCacheSize()
+        {
+            long size = CoursewareList.Where(t => t.CacheStatus == E_CacheStatus.Cached && File.Exists(GetPackagePath(t.Couseware.Id)))
+                .Sum(t => new FileInfo(GetPackagePath(t.Couseware.Id)).Length);
+            CacheSize = string.Format("{0:F1}MB", size / 1024.0 / 1024.0);
+        }
+
+        private static bool IsPending(DownloadViewModel model)
+        {
+            return model.CacheStatus == E_CacheStatus.Wait || model.CacheStatus == E_CacheStatus.Cacheing;
+        }
+
+        /// <summary>
+        /// 缓存课件（同一课件正在缓存或等待时不重复开始）
         /// </summary>
         public void Download(DownloadViewModel model)
         {
             if (model == null || model.Couseware == null) return;
-            if (CoursewareList.Any(t => t.Couseware.Id == model.Couseware.Id && t.CacheStatus == E_CacheStatus.Cacheing)) return;
+            if (CoursewareList.Any(t => t.Couseware.Id == model.Couseware.Id && IsPending(t))) return;
             var old = CoursewareList.FirstOrDefault(t => t.Couseware.Id == model.Couseware.Id);
             if (old != null) CoursewareList.Remove(old);
             CoursewareList.Insert(0, model);
             IsEmpty = false;
             model.DownloadError -= Model_DownloadError;
             model.DownloadError += Model_DownloadError;
-            // 另一个离线视图已开始缓存的课件只加入列表
-            if (model.CacheStatus != E_CacheStatus.Cacheing) model.LoadCoursewareInfo();
+            model.PropertyChanged -= Model_PropertyChanged;
+            model.PropertyChanged += Model_PropertyChanged;
+            // 另一个离线视图已开始（或排入）缓存的课件只加入列表
+            if (IsPending(model)) return;
+            lock (waiting)
+            {
+                model.CacheStatus = E_CacheStatus.Wait;
+                waiting.Add(model);
+            }
+            StartNext();
+        }
+
+        /// <summary>
+        /// Starts the first waiting cache when none is running.
+        /// </summary>
+        private static void StartNext()
+        {
+            DownloadViewModel next = null;
+            lock (waiting)
+            {
+                if (running != null && IsPending(running)) return;
+                // A waiting courseware that was deleted meanwhile is no longer Wait and is skipped.
+                while (next == null && waiting.Count > 0)
+                {
+                    if (waiting[0].CacheStatus == E_CacheStatus.Wait) next = waiting[0];
+                    waiting.RemoveAt(0);
+                }
+                running = next;
+            }
+            if (next != null) next.LoadCoursewareInfo();
+        }
+
+        /// <summary>
+        /// A cache ended (cached, or failed back to None): the size shown is recomputed and the next waiting one starts.
+        /// </summary>
+        private void Model_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            DownloadViewModel model = (DownloadViewModel)sender;
+            if (e.PropertyName != "CacheStatus" || IsPending(model)) return;
+            SendOrPostCallback ended = o =>
+            {
+                UpdateCacheSize();
+                StartNext();
+            };
+            if (context != null) context.Post(ended, null); else ended(null);
         }
 
         /// <summary>
@@ -177,12 +246,14 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         }
 
         /// <summary>
-        /// 删除课件包及其缓存记录
+        /// 删除课件包、其解压目录（~$id.ga，上课时 ImportWindow 所建）及其缓存记录
         /// </summary>
         public void Delete(DownloadViewModel model)
         {
             string id = model.Couseware.Id;
             if (File.Exists(GetPackagePath(id))) File.Delete(GetPackagePath(id));
+            string unpacked = Path.Combine(ConfigBase.OfflineCoursewareDirectory, "~$" + id + ".ga");
+            if (Directory.Exists(unpacked)) Directory.Delete(unpacked, true);
             string data = Path.Combine(ConfigBase.OfflineCoursewareDirectory, id + ".data");
             if (File.Exists(data)) File.Delete(data);
             model.CacheStatus = E_CacheStatus.None;

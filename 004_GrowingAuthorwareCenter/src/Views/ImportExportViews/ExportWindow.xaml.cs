@@ -77,8 +77,8 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
                     int index = 0;
                     foreach (Authorware.Models.RelationshipModel item in reList)
                     {
-                        //从互联网下载图片
-                        if (item.FileType == Authorware.Core.ResourceTypes.Image && item.SourceFile.StartsWith("http"))
+                        //从互联网下载文件 (pictures, and the videos of a courseware opened from the cloud)
+                        if (item.SourceFile.StartsWith("http"))
                         {
                             DownloadFile(item.SourceFile, item.TargetFile, index, reList.Count);
                         }
