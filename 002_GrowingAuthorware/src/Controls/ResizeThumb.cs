@@ -163,7 +163,7 @@ namespace Growing.Authorware.Controls
                 }
                 if (VerticalAlignment == VerticalAlignment.Top)
                 {
-                    Canvas.SetTop(item, translateY + dragDeltaVertical);
+                    Canvas.SetTop(item, translateY + oldHeight - newHeight);
                 }
                 if (item is GroupElement)
                 {
