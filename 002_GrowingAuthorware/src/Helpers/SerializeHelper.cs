@@ -108,8 +108,8 @@ namespace Growing.Authorware.Helpers
                     string id = Guid.NewGuid().ToString();
                     // The presentation keeps a single rtf file with a fixed name, replaced on
                     // every save; empty rtf writes an empty element and no file.
-                    string filePath = Path.Combine(saveRootDir, "Courseware.rtf");
-                    File.WriteAllText(filePath, rtf);
+                    string filePath = "Courseware.rtf";
+                    File.WriteAllText(Path.Combine(saveRootDir, filePath), rtf);
                     relationships.Add(id, filePath);
                     return new XElement("Rtf", id);
                 }
@@ -515,12 +515,9 @@ namespace Growing.Authorware.Helpers
             {
                 string oldId = item.Element("ID").Value;
                 string newId = Guid.NewGuid().ToString();
-                // When the same old id is already mapped, the first new id is kept in the map,
-                // while this element still receives its own new id.
-                if (!mappingOldToNewIDs.ContainsKey(oldId))
-                {
-                    mappingOldToNewIDs.Add(oldId, newId);
-                }
+                // When the same old id is already mapped, the map is updated to this element's
+                // new id.
+                mappingOldToNewIDs[oldId] = newId;
                 var element = DeserializeElement(item, newId, 0, 0, isPaste);
                 slide.Part.Children.Add(element);
             }
@@ -822,10 +819,7 @@ namespace Growing.Authorware.Helpers
             {
                 string oldId = item.Element("ID").Value;
                 string newId = Guid.NewGuid().ToString();
-                if (!mappingOldToNewIDs.ContainsKey(oldId))
-                {
-                    mappingOldToNewIDs.Add(oldId, newId);
-                }
+                mappingOldToNewIDs[oldId] = newId;
                 var element = DeserializeElement(item, newId, 0, 0, isPaste);
                 groupElement.Content.Children.Add(element);
             }
@@ -910,9 +904,10 @@ namespace Growing.Authorware.Helpers
                 string sourceFile = filePath;
                 if (resourceType == ResourceTypes.Video)
                 {
-                    // Video sources are not checked for existence and keep their own base name
-                    // instead of a content hash.
-                    targetName = Path.GetFileNameWithoutExtension(sourceFile);
+                    // Video sources are not required to exist; one that exists outside the save
+                    // folder is named by the MD5 of its content. Any other keeps its own base
+                    // name, so a video already in the package is not copied to a new name.
+                    targetName = File.Exists(sourceFile) && !Path.GetFullPath(sourceFile).StartsWith(Path.GetFullPath(saveRootDir), StringComparison.OrdinalIgnoreCase) ? MD5EncryptHelper.GetMD5HashFromFile(sourceFile) : Path.GetFileNameWithoutExtension(sourceFile);
                 }
                 else
                 {
