@@ -118,7 +118,7 @@ namespace Growing.Authorware
         private bool PasteSlide_Enabled()
         {
             // Runs on every CanExecute query, so each query reads and parses the clipboard.
-            bool result = System.Windows.Clipboard.ContainsData(System.Windows.DataFormats.Xaml);
+            bool result = false;
             XElement pageXML = LoadSerializedDataFromClipBoard();
             if (pageXML == null)
             {
