@@ -224,6 +224,10 @@ namespace Growing.Authorware.Slides
                 commands.Add(leftCommand);
                 var topCommand = new ElementTopChangedCommand(item.ChangedElement, OldValue.Y, NewValue.Y);
                 commands.Add(topCommand);
+                foreach (var cached in this.args.Where(a => a.ChangedElement == item.ChangedElement))
+                {
+                    cached.OldValue = NewValue;
+                }
             }
             GrowingCommandFactory.Enqueue(commands);
         }
@@ -897,8 +901,8 @@ namespace Growing.Authorware.Slides
 
         /// <summary>
         /// On release of an arrow key, each selected element's current position becomes its new
-        /// value and the whole nudge is queued as one move command. The old values were captured
-        /// when the selection changed, so holding a key and letting go gives a single undo step
+        /// value and the whole nudge is queued as one move command. The old values are refreshed
+        /// after every queued move, so holding a key and letting go gives a single undo step
         /// that covers every step moved.
         /// </summary>
         protected override void OnKeyUp(KeyEventArgs e)
