@@ -138,13 +138,14 @@ namespace Growing.Authorware
             txtTime.Text = "00:00:00";
             //重置媒体播放
             this.PART_Media.Stop();
+            this.PART_Media.Close();
             // Hiding the panel first lets the record panel return before the file is removed.
             vm.TryPanelVisibility = Visibility.Hidden;
             //如果录音存在，则删除掉
             if (File.Exists(vm.SaveFilePath))
             {
-                // The MediaElement still has the file as its Source, so deletion can fail if
-                // playback holds it open.
+                // The MediaElement still has the file as its Source, but the media was closed
+                // above so playback no longer holds it open.
                 File.Delete(vm.SaveFilePath);
             }           
         }
