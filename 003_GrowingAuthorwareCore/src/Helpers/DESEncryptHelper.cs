@@ -238,7 +238,7 @@ namespace Growing.AuthorwareCore.Helpers
         {
             using (FileStream inFStream = new FileStream(inFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
-                using (FileStream outFStream = File.OpenWrite(outFile))
+                using (FileStream outFStream = File.Create(outFile))
                 {
                     long lSize = inFStream.Length;
                     byte[] buffer = new byte[BUFFER_SIZE];
@@ -280,7 +280,7 @@ namespace Growing.AuthorwareCore.Helpers
         {
             using (FileStream inFStream = File.OpenRead(inFile))
             {
-                using (FileStream outFStream = File.OpenWrite(outFile))
+                using (FileStream outFStream = File.Create(outFile))
                 {
                     byte[] buffer = new byte[BUFFER_SIZE];
                     int bytesRead = -1;

@@ -350,9 +350,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                             if (!Directory.Exists(directoryName))
                                 Directory.CreateDirectory(directoryName);
 
-                            // OpenOrCreate does not truncate, so a longer existing file keeps its
-                            // old trailing bytes.
-                            using (fs = new FileStream(iToFile, FileMode.OpenOrCreate))
+                            using (fs = new FileStream(iToFile, FileMode.Create))
                             {
                                 using (sm = wpos.GetResponseStream())
                                 {

@@ -329,7 +329,7 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
                     Directory.CreateDirectory(folder);
                 }
 
-                using (fs = new FileStream(iToFile, FileMode.OpenOrCreate))
+                using (fs = new FileStream(iToFile, FileMode.Create))
                 {
                     using (stream = response.GetResponseStream())
                     {
