@@ -27,7 +27,8 @@ namespace Growing.AuthorwareCore.Helpers
                 hBitmap = GetHBitmap(fileName, width, height, options);
 
                 // Transfer to BitmapSource or return null.
-                bitmapSource = BitmapToBitmapSource(GetBitmapFromHBitmap(hBitmap));
+                using (Bitmap bitmap = GetBitmapFromHBitmap(hBitmap))
+                    bitmapSource = BitmapToBitmapSource(bitmap);
                 return bitmapSource;
             }
             catch (Exception)
@@ -177,7 +178,10 @@ namespace Growing.AuthorwareCore.Helpers
             if (Image.GetPixelFormatSize(sourceBitmap.PixelFormat) < 32)
                 return sourceBitmap;
 
-            return CreateAlphaBitmap(sourceBitmap, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            Bitmap alphaBitmap = CreateAlphaBitmap(sourceBitmap, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            if (alphaBitmap != sourceBitmap)
+                sourceBitmap.Dispose();
+            return alphaBitmap;
         }
 
         /// <summary>
@@ -226,7 +230,10 @@ namespace Growing.AuthorwareCore.Helpers
 
             // No alpha values found - this is not an alpha bitmap.
             if (!foundAlpha)
+            {
+                result.Dispose();
                 return srcBitmap;
+            }
 
             return result;
         }
