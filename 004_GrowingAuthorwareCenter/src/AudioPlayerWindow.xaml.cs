@@ -65,9 +65,13 @@ namespace Growing.AuthorwareCenter
             {
                 if (this.control.SourceProvider.MediaPlayer != null)
                 {
-                    // Paths starting with "http" go to VLC as a URL string, anything else is
-                    // opened as a local file.
-                    if (mp3Path.StartsWith("http"))
+                    // A paused player resumes where it stopped. Otherwise paths starting with
+                    // "http" go to VLC as a URL string, anything else is opened as a local file.
+                    if (control.SourceProvider.MediaPlayer.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Paused)
+                    {
+                        control.SourceProvider.MediaPlayer.Play();
+                    }
+                    else if (mp3Path.StartsWith("http"))
                     {
                         control.SourceProvider.MediaPlayer.Play(mp3Path);
                     }

@@ -100,7 +100,11 @@ namespace Growing.AuthorwareCenter
             {
                 if (this.control.SourceProvider.MediaPlayer != null)
                 {
-                    if (videoPath.StartsWith("http"))
+                    if (control.SourceProvider.MediaPlayer.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Paused)
+                    {
+                        control.SourceProvider.MediaPlayer.Play();
+                    }
+                    else if (videoPath.StartsWith("http"))
                     {
                         control.SourceProvider.MediaPlayer.Play(videoPath);
                     }

@@ -1,9 +1,22 @@
 // Stand-in for Vlc.DotNet.Core (Vlc.DotNet 3): the media player and its events as 004's video, audio and camera windows use them.
-// No libvlc here: the player hands on to a WPF MediaElement (Play, Pause, Time, Length, Audio.Volume), on that element's UI thread.
+// No libvlc here: the player hands on to a WPF MediaElement (Play, Pause, State, Time, Length, Audio.Volume), on that element's UI thread.
 using System;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using Vlc.DotNet.Core.Interops.Signatures;
+
+namespace Vlc.DotNet.Core.Interops.Signatures
+{
+    /// <summary>The player states that this stand-in reports.</summary>
+    public enum MediaStates
+    {
+        NothingSpecial,
+        Playing,
+        Paused,
+        Stopped
+    }
+}
 
 namespace Vlc.DotNet.Core
 {
@@ -86,6 +99,8 @@ namespace Vlc.DotNet.Core
 
         public AudioManagement Audio { get; private set; }
 
+        public MediaStates State { get; private set; }
+
         /// <summary>Position in milliseconds.</summary>
         public long Time
         {
@@ -127,8 +142,15 @@ namespace Vlc.DotNet.Core
                     Element.Play();
                     Playing?.Invoke(this, new VlcMediaPlayerPlayingEventArgs());
                 }
+                State = MediaStates.Playing;
                 timer.Start();
             });
+        }
+
+        /// <summary>Resumes the media that is set.</summary>
+        public void Play()
+        {
+            Play(source);
         }
 
         public void Pause()
@@ -136,6 +158,7 @@ namespace Vlc.DotNet.Core
             Invoke(() =>
             {
                 Element.Pause();
+                State = MediaStates.Paused;
                 timer.Stop();
             });
         }
@@ -148,6 +171,7 @@ namespace Vlc.DotNet.Core
                 Element.Stop();
                 Element.Close();
                 source = null;
+                State = MediaStates.NothingSpecial;
             });
         }
 
@@ -177,6 +201,7 @@ namespace Vlc.DotNet.Core
         {
             timer.Stop();
             Element.Stop();
+            State = MediaStates.Stopped;
             Stopped?.Invoke(this, new VlcMediaPlayerStoppedEventArgs());
         }
     }
