@@ -43,7 +43,7 @@ namespace Growing.AuthorwareCenter.Controls
 
             // Results for a url that is no longer the image's current request are dropped, so a
             // slow earlier load cannot overwrite a newer one.
-            if (info.url == u.ToString())
+            if (info != null && info.url == u.ToString())
             {
                 i.Source = b.Clone();
 
@@ -136,12 +136,14 @@ namespace Growing.AuthorwareCenter.Controls
                 {
                     string path = info.url;
 
-                    Uri urlPath = new Uri(path);
+                    Uri urlPath = null;
 
                     BitmapImage bitmap = null;
 
                     try
                     {
+                        urlPath = new Uri(path);
+
                         // Only http is cached; a scheme other than http or file leaves bitmap
                         // null, so nothing is posted.
                         if ("http".Equals(urlPath.Scheme, StringComparison.CurrentCultureIgnoreCase))
@@ -211,7 +213,7 @@ namespace Growing.AuthorwareCenter.Controls
 
                         if ("file".Equals(urlPath.Scheme, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            using (FileStream fs = new FileStream(path, FileMode.Open))
+                            using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
                             {
                                 bitmap = new BitmapImage();
 
