@@ -263,6 +263,12 @@ namespace Growing.AuthorwareCenter.Controls
                 return;
             }
 
+            if (EditingMode != InkCanvasEditingMode.Ink)
+            {
+                // Other modes such as Select are left to InkCanvas.
+                return;
+            }
+
             // A contact with no stroke in progress, for example after a mode change, starts a new
             // stroke here.
             if (_strokes.ContainsKey(e.Device) && _currentStroke.ContainsKey(e.Device))
