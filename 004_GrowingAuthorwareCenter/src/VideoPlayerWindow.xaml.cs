@@ -72,7 +72,7 @@ namespace Growing.AuthorwareCenter
                 this.isShowControl = !this.isShowControl;
                 this.SwitchControl(this.isShowControl);
             }
-            else
+            else if (e.LeftButton == MouseButtonState.Pressed)
             {
                 this.DragMove();
             }
