@@ -179,7 +179,7 @@ namespace Growing.AuthorwareCenter.Views
                 // result on before the list is filled.
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (t.Result != null)
+                    if (t.Exception == null && t.Result != null)
                         lboxBackground.ItemsSource = t.Result.Vaule as List<BackgroundListModel>;
                 }));
                 return t.Result;
@@ -193,8 +193,9 @@ namespace Growing.AuthorwareCenter.Views
                 if (imageList != null)
                 {
                     // IsSameWithCache compares raw JSON strings, so any textual difference, such
-                    // as whitespace, counts as a change. This list has no "无" entry at the top.
-                    return new ReturnDicModel(JsonHelper.ToObject<List<BackgroundListModel>>(imageList.ToString()), imageList.ToString(), t.Result != null && imageList.ToString() == t.Result.JsonValue ? true : false);
+                    // as whitespace, counts as a change. This list keeps the "无" entry at the top.
+                    backgroundList.AddRange(JsonHelper.ToObject<List<BackgroundListModel>>(imageList.ToString()));
+                    return new ReturnDicModel(backgroundList, imageList.ToString(), t.Exception == null && t.Result != null && imageList.ToString() == t.Result.JsonValue ? true : false);
                 }
                 else
                 {
@@ -205,7 +206,7 @@ namespace Growing.AuthorwareCenter.Views
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     bdLayer.Visibility = Visibility.Collapsed;
-                    if (t.Result != null)
+                    if (t.Exception == null && t.Result != null)
                     {
                         // An identical reply leaves the list already shown from cache untouched.
                         if (!t.Result.IsSameWithCache)
