@@ -88,9 +88,10 @@ namespace Growing.AuthorwareCenter.Views
         {
             flashingWindow.Close();
             flashingWindow = null;
+            isRecording = false;
+            CloseCamera();
             StopRecordAudio();
             StopRecordVideo();
-            CloseCamera();
         }
 
         /// <summary>
