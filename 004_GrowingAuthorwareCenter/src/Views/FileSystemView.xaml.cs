@@ -139,9 +139,9 @@ namespace Growing.AuthorwareCenter.Views
 
         private void lBoxItem_TouchDown(object sender, TouchEventArgs e)
         {
-            // Touch is captured on the whole view so TouchMove and TouchUp still arrive after the
-            // finger leaves the item.
-            this.CaptureTouch(e.TouchDevice);
+            // Touch is captured on the item itself so its TouchMove and TouchUp handlers still
+            // run after the finger leaves it.
+            ((UIElement)sender).CaptureTouch(e.TouchDevice);
             TouchPoint point = e.GetTouchPoint(this);
             dragStartPoint = point.Position;
             if (sender is ListBoxItem)
@@ -186,8 +186,9 @@ namespace Growing.AuthorwareCenter.Views
 
         private void lBoxItem_TouchUp(object sender, TouchEventArgs e)
         {
-            this.ReleaseTouchCapture(e.TouchDevice);
-
+            ((UIElement)sender).ReleaseTouchCapture(e.TouchDevice);
+            dragStartPoint = null;
+            selectedFile = null;
         }
 
         /// <summary>
