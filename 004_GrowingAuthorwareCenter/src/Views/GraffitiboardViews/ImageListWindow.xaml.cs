@@ -22,7 +22,8 @@ namespace Growing.AuthorwareCenter.Views.GraffitiboardViews
 
         void ImageListWindow_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            DragMove();
+            if (e.ChangedButton == MouseButton.Left && e.LeftButton == MouseButtonState.Pressed)
+                DragMove();
         }
 
         public delegate void DeleteImagedHandler(string filePath);
