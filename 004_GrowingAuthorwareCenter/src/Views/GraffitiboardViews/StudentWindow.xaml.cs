@@ -72,7 +72,10 @@ namespace Growing.AuthorwareCenter.Views.GraffitiboardViews
         void StudentWindow_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // DragMove lets the borderless window be moved by pressing anywhere on it.
-            this.DragMove();
+            if (e.ChangedButton == MouseButton.Left && e.ButtonState == MouseButtonState.Pressed)
+            {
+                this.DragMove();
+            }
         }
 
         private void LstStudent_MouseDoubleClick(object sender, MouseButtonEventArgs e)
