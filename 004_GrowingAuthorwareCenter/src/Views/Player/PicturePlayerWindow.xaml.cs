@@ -35,7 +35,10 @@ namespace Growing.AuthorwareCenter.Views.Player
         {
             // DragMove must run while the left button is down, so the whole window surface acts as
             // a drag handle.
-            this.DragMove();
+            if (e.ChangedButton == MouseButton.Left && e.ButtonState == MouseButtonState.Pressed)
+            {
+                this.DragMove();
+            }
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
