@@ -354,7 +354,8 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                             {
                                 using (sm = wpos.GetResponseStream())
                                 {
-                                    while (size < totalsize)
+                                    // An unknown length (-1) reads until the stream ends.
+                                    while (totalsize < 0 || size < totalsize)
                                     {
                                         byte[] mBuffer = new byte[1024 * 10];
                                         int iRead = sm.Read(mBuffer, 0, mBuffer.Length);
@@ -368,7 +369,10 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                                         // count is integer division; e.g. index 2 of 4 adds 25, so
                                         // with half the file read UserState is 25.5 and the shown
                                         // progress 35.5.
-                                        bgWorker.ReportProgress(10, size / totalsize + index * 50 / count);
+                                        if (totalsize > 0)
+                                        {
+                                            bgWorker.ReportProgress(10, size / totalsize + index * 50 / count);
+                                        }
                                     }
 
                                     sm.Close();

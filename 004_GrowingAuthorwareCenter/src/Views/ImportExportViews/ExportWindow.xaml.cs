@@ -333,7 +333,8 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
                 {
                     using (stream = response.GetResponseStream())
                     {
-                        while (size < sumSize)
+                        // An unknown length (-1) reads until the stream ends.
+                        while (sumSize < 0 || size < sumSize)
                         {
                             byte[] buffer = new byte[1024 * 10];
                             int iSize = stream.Read(buffer, 0, buffer.Length);
@@ -344,7 +345,10 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
                             fs.Write(buffer, 0, iSize);
                             size += iSize;
 
-                            bgWorker.ReportProgress(10, (((double)size / sumSize) + ((index * 50.0) / count)));
+                            if (sumSize > 0)
+                            {
+                                bgWorker.ReportProgress(10, (((double)size / sumSize) + ((index * 50.0) / count)));
+                            }
                         }
                         stream.Close();
                         stream.Dispose();

@@ -99,8 +99,7 @@ namespace Growing.AuthorwareCenter.Views.Player
                     WebResponse response = webRequest.GetResponse();
                     totalBytes = response.ContentLength;
                     // A zero Content-Length marks the file as missing; a length of -1 (unknown)
-                    // skips this check and the loop below, so the empty file is kept and not
-                    // marked as an error.
+                    // skips this check and the loop below reads until the stream ends.
                     if (totalBytes == 0)
                     {
                         file.IsError = true;
@@ -124,9 +123,9 @@ namespace Growing.AuthorwareCenter.Views.Player
                         {
                             using (streamResponse = response.GetResponseStream())
                             {
-                                // A Read returning 0 before totalBytes arrive would leave this
-                                // loop spinning, since hasRead stops growing.
-                                while (hasRead < totalBytes)
+                                // A Read returning 0 before totalBytes arrive ends this loop
+                                // with an exception, so the file is marked as an error.
+                                while (totalBytes < 0 || hasRead < totalBytes)
                                 {
                                     if (bgWorker.CancellationPending == true)
                                     {
@@ -137,10 +136,21 @@ namespace Growing.AuthorwareCenter.Views.Player
                                     }
                                     byte[] bytes = new byte[readBytes];
                                     int size = streamResponse.Read(bytes, 0, (int)bytes.Length);
+                                    if (size == 0)
+                                    {
+                                        if (totalBytes < 0)
+                                        {
+                                            break;
+                                        }
+                                        throw new IOException("连接在文件下载完成前关闭");
+                                    }
                                     fStream.Write(bytes, 0, size);
                                     hasRead = hasRead + size;
                                     // Example: 5120 of 20480 bytes read gives 25.
-                                    bgWorker.ReportProgress(Convert.ToInt32((hasRead * 100 / totalBytes)));
+                                    if (totalBytes > 0)
+                                    {
+                                        bgWorker.ReportProgress(Convert.ToInt32((hasRead * 100 / totalBytes)));
+                                    }
                                 }
                                 streamResponse.Close();
                                 streamResponse.Dispose();
