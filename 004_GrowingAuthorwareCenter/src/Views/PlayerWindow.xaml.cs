@@ -2631,6 +2631,7 @@ namespace Growing.AuthorwareCenter.Views
                 //主界面不释放，不然会出现显示不出图片的情况
                 UCPage twoPage = wrapPanelPages.Children[1] as UCPage;
                 twoPage.DataContext = document.Slides[Index];
+                twoPage.Visibility = Visibility.Visible;
                 twoPage.LoadAllResource();
 
 
