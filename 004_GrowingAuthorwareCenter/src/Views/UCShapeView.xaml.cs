@@ -247,10 +247,10 @@ namespace Growing.AuthorwareCenter.Views
         /// </summary>
         public void ReverseStrokeDashArray(DoubleCollection dashs)
         {
-            // DoubleCollection.Equals compares references, so this lookup only matches when the
-            // caller passes one of these exact instances. The first entry has no dash style, so
-            // this predicate is only safe if its DashStyle is non-null.
-            var result = strokeDashArrayList.FirstOrDefault(t => t.DashStyle.Dashes.Equals(dashs));
+            // The lookup compares dash values element by element, so any collection with the same
+            // pattern matches. The first entry has no dash style, so this predicate is only safe
+            // if its DashStyle is non-null.
+            var result = strokeDashArrayList.FirstOrDefault(t => dashs != null && t.DashStyle.Dashes.SequenceEqual(dashs));
             if (result == null)
             {
                 // An unrecognised pattern falls back to the first entry. Changing the selection
