@@ -324,15 +324,18 @@ namespace Growing.AuthorwareCenter.Views
             btnStrikethrough.IsChecked = isStrikethrough;
         }
         /// <summary>
-        /// Applies the current panel state to a new element; it expects a font family and size to
-        /// be selected and all toggle buttons to hold a value, otherwise the casts and .Value
-        /// throw.
+        /// Applies the current panel state to a new element; it expects a font size to be selected
+        /// and all toggle buttons to hold a value, otherwise the cast and .Value throw. With no
+        /// font family selected the element keeps its own font family.
         /// </summary>
         public void InitTextStyle(RichTextElement text)
         {
             text.Foreground = new SolidColorBrush(colorPicker.SelectedColor);
             text.FontSize = (double)cBoxFontSize.SelectedItem;
-            text.FontFamily = new FontFamily(cBoxFontFamily.SelectedItem.ToString());
+            if (cBoxFontFamily.SelectedItem != null)
+            {
+                text.FontFamily = new FontFamily(cBoxFontFamily.SelectedItem.ToString());
+            }
             text.FontStyle = btnItalic.IsChecked.Value ? FontStyles.Italic : FontStyles.Normal;
             text.FontWeight = btnBold.IsChecked.Value ? FontWeights.Bold : FontWeights.Normal;
             TextDecorationCollection decorationCollection = new TextDecorationCollection();
