@@ -256,6 +256,7 @@ namespace Growing.MeetingLivePlugin.ViewModels
                     t.Elapsed += (sender, e) => {
                         StartDuration = meetingInfo.StartTime - DateTime.Now;
                     };
+                    meetingInfoWindow.Closed += (sender, e) => { t.Stop(); t.Dispose(); };
 
                     break;
                 case 1:
