@@ -886,6 +886,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                             if (isSuccess)
                             {
                                 IsReadOnly = true;
+                                TeachPlan = teacherPlan;
                                 // On failure the editor stays editable, so the text is not lost.
                                 // On success it returns to read-only.
                                 if (string.IsNullOrWhiteSpace(courseDetailWindow.ejiangEditor.TextSelection.Text))
@@ -2175,6 +2176,14 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                             break;
                         }
                     }
+                }
+                if (CourseRecordList.Count > 0)
+                {
+                    courseDetailWindow.gridRightTop.Visibility = Visibility.Visible;
+                }
+                if (CourseRecordList.Count > 5)
+                {
+                    courseDetailWindow.btnExpand.Visibility = Visibility.Visible;
                 }
             }));
         }
