@@ -348,9 +348,9 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             // scrolling, so no extra page is requested in that case.
             if (verticalOffset != 0)
             {
-                // Exact double equality. The end is detected only when the bottom of the viewport
-                // lines up exactly with the bottom of the content.
-                if (verticalOffset + viewportHeight == extentHeight)
+                // The end is detected when the bottom of the viewport lines up with the bottom of
+                // the content, within less than one unit to allow for fractional layout sizes.
+                if (Math.Abs(extentHeight - (verticalOffset + viewportHeight)) < 1)
                 {
                     isEnd = true;
                 }
@@ -494,7 +494,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             }
             // Background priority lets the page info apply after pending input and rendering work
             // on the UI thread.
-            personalHomeWindow.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
+            personalHomeWindow.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
             {
                 if (model != null)
                 {
