@@ -236,9 +236,9 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
 
             if (currenVerticalDistance != 0)
             {
-                // An exact equality is used, so a fractional offset that never equals the extent
-                // will not trigger a load.
-                if ((currenVerticalDistance + actualVerticalHeight) == extentVerticalHeight)
+                // A difference of under one unit still counts, so fractional layout sizes reach
+                // the bottom too.
+                if (Math.Abs(currenVerticalDistance + actualVerticalHeight - extentVerticalHeight) < 1)
                 {
                     //标记为是
                     isToBottomLine = true;

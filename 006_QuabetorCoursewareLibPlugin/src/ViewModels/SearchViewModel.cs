@@ -319,10 +319,10 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
 
             if (offset != 0)
             {
-                // "At the bottom" means the offset plus the viewport height exactly equals the
-                // extent height. The offset != 0 check above keeps a list that fits without
-                // scrolling, or sits at the top, from counting as the bottom.
-                if (offset + viewport == extent)
+                // "At the bottom" means the offset plus the viewport height equals the extent
+                // height within under one unit. The offset != 0 check above keeps a list that fits
+                // without scrolling, or sits at the top, from counting as the bottom.
+                if (Math.Abs(offset + viewport - extent) < 1)
                 {
                     //这个表示滚动条到了底部
                     b = true;

@@ -99,9 +99,9 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             if (verticalOffset != 0)
             {
                 // The bottom is reached when offset plus viewport equals the full extent, e.g.
-                // extent 1000, viewport 400, offset 600. The doubles are compared exactly, so a
-                // fractional offset that falls just short does not count.
-                if (verticalOffset + maxVerticalOffset == scrollableHeight)
+                // extent 1000, viewport 400, offset 600. A difference of under one unit still
+                // counts, so fractional layout sizes reach the bottom too.
+                if (Math.Abs(verticalOffset + maxVerticalOffset - scrollableHeight) < 1)
                 {
                     isArrivedBottom = true;
                 }

@@ -428,10 +428,9 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             //判断是否为顶部
             if (offsetY != 0)
             {
-                // This is an exact double comparison, so only a scroll that lands exactly on the
-                // bottom edge loads more. For example, offset 600 plus viewport 400 must equal
-                // extent 1000.
-                if (offsetY + viewHeight == maxY)
+                // Only a scroll that lands on the bottom edge, within under one unit, loads more.
+                // For example, offset 600 plus viewport 400 must equal extent 1000.
+                if (Math.Abs(offsetY + viewHeight - maxY) < 1)
                 {
                     isLoadNext = true;
                 }

@@ -632,7 +632,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             var extent = scrollViewer.ExtentHeight;
             if (offset != 0)
             {
-                if (offset + viewport == extent)
+                if (Math.Abs(offset + viewport - extent) < 1)
                 {
                     isScrollBottom = true;
                 }

@@ -409,9 +409,9 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             // viewport, and that never starts paging.
             if (height != 0)
             {
-                // This is an exact floating-point match of offset plus viewport against extent, so
-                // a position just short of the end does not trigger a load.
-                if (height + viewheigth == extenheigth) //下滑为最底端
+                // Offset plus viewport is matched against extent within under one unit, so
+                // fractional layout sizes reach the end too.
+                if (Math.Abs(height + viewheigth - extenheigth) < 1) //下滑为最底端
                 {
                     flag = true;
                 }

@@ -99,9 +99,9 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             // further page is requested.
             if (offset != 0)
             {
-                // Exact equality: a bottom position that differs by a fraction of a pixel will not
-                // count as reaching the end.
-                if ((offset + viewportH) == extentH)
+                // A bottom position that differs by under one unit still counts as reaching the
+                // end.
+                if (Math.Abs(offset + viewportH - extentH) < 1)
                 {
                     isLoadNewData = true;
                 }

@@ -339,10 +339,10 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             double extent = scrollViewer.ExtentHeight;
             // Bottom test. With extent 1000 and viewport 400, an offset of 600 counts as the
             // bottom. Offset 0 is excluded, so a list shorter than the viewport never triggers a
-            // load. The comparison is exact double equality.
+            // load. The comparison allows a difference of under one unit.
             if (dVer != 0)
             {
-                if (dVer + viewport == extent)
+                if (Math.Abs(dVer + viewport - extent) < 1)
                 {
                     status = true;
                 }
