@@ -277,9 +277,9 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
         /// </summary>
         public ICommand OKCommand => new RelayCommand(() =>
         {
-            // Does nothing until course info has loaded. SelectedGrade and SelectedSubject must be
-            // non-null, which fails if the loaded ids matched nothing in the lists.
-            if (courseInfo != null)
+            // Does nothing until course info has loaded and a grade and a subject are selected.
+            // The selections stay null if the loaded ids matched nothing in the lists.
+            if (courseInfo != null && SelectedGrade != null && SelectedSubject != null)
             {
                 courseInfo.CourseName = CoursewareName;
                 courseInfo.GradeId = SelectedGrade.Id;
