@@ -123,10 +123,13 @@ namespace ClassPlat.Tests
             }
         }
 
-        [Fact]
-        public void ServerError_RaisesDownloadError_DropsTheItem_AndWritesNothing()
+        [Theory]
+        [InlineData("{\"ResponseStatus\":0,\"ErrorMessage\":\"no such courseware\",\"Data\":null}")]
+        // Courseware info that cannot be read makes the info task fail.
+        [InlineData("{\"ResponseStatus\":1,\"ErrorMessage\":\"\",\"Data\":[1,2]}")]
+        public void ServerError_RaisesDownloadError_DropsTheItem_AndWritesNothing(string reply)
         {
-            Serve("{\"ResponseStatus\":0,\"ErrorMessage\":\"no such courseware\",\"Data\":null}");
+            Serve(reply);
             var offline = new UCOfflineCourseViewModel();
             try
             {

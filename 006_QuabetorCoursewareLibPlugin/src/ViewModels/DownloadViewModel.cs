@@ -195,8 +195,8 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     int index = 0;
                     foreach (var item in list)
                     {
-                        // Each file is fetched in order; a failed file is only logged inside
-                        // DownloadFile, so the loop continues and the archive is built without it.
+                        // Each file is fetched in order; a failed file is logged inside
+                        // DownloadFile and rethrown, so no archive is built without it.
                         DownloadFile(item.SourceFile, item.TargetFile, index, list.Count);
                         index++;
                     }
@@ -279,9 +279,9 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                 return obj;
             }).ContinueWith(t =>
             {
-                // t.Result rethrows if the fetch task faulted, so an exception there is not turned
-                // into the error path below.
-                if (t.Result != null)
+                // A faulted fetch task is checked before t.Result, so an exception there takes the
+                // error path below.
+                if (!t.IsFaulted && t.Result != null)
                 {
                     coursewareModel = t.Result;
                     // The IsBusy check keeps a second call from starting the worker while a
@@ -291,6 +291,8 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                 }
                 else
                 {
+                    if (t.IsFaulted)
+                        LogHelper.Error(t.Exception);
                     CacheStatus = E_CacheStatus.None;
                     OnDownloadError();
                 }
@@ -390,6 +392,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             catch (Exception ex)
             {
                 LogHelper.Error(ex);
+                throw;
             }
             finally
             {
