@@ -420,14 +420,20 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         private void LoadCoursewareList() {
             // endNum is one past the requested range under the same 1-based numbering. For
             // example, startNum 21 with a page size of 20 gives endNum 41.
-            int endNum = startNum + onePageNum;
+            int requestStartNum = startNum;
+            var requestTokenSource = ConfigBase.CancellationToken;
+            if (SelectedSource == null || SelectedGrade == null || SelectedSubject == null)
+            {
+                return;
+            }
+            int endNum = requestStartNum + onePageNum;
             Dictionary<string, string> courseHomeDic = new Dictionary<string, string>();
             courseHomeDic.Add("searchContent", SearchContent);
             courseHomeDic.Add("teacherId", ConfigBase.TeacherId);
             courseHomeDic.Add("sourceType", SelectedSource.Id);
             courseHomeDic.Add("gradeId", SelectedGrade.Id);
             courseHomeDic.Add("subjectId", SelectedSubject.Id);
-            courseHomeDic.Add("startNum", startNum.ToString());
+            courseHomeDic.Add("startNum", requestStartNum.ToString());
             courseHomeDic.Add("endNum", endNum.ToString());
             object obj = APIHelper.GetWithJWT(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.GetSearchCourseList, courseHomeDic);
             List<CourseListModel> list = null;
@@ -448,7 +454,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                 }
                 else
                 {
-                    if (startNum == 1)
+                    if (requestStartNum == 1 && requestTokenSource == ConfigBase.CancellationToken)
                     {
                         CoursewareList.Clear();
                     }
@@ -469,10 +475,10 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                 {
                     foreach (var item in list)
                     {
-                        // Adding stops as soon as the shared token reports cancellation, so a page
-                        // from an older request stops filling the list once cancellation has been
-                        // requested.
-                        if (!ConfigBase.CancellationToken.IsCancellationRequested)
+                        // Adding stops as soon as the token source this request started with
+                        // reports cancellation or has been replaced, so a page from an older
+                        // request stops filling the list.
+                        if (requestTokenSource == ConfigBase.CancellationToken && !requestTokenSource.IsCancellationRequested)
                         {
                             CoursewareList.Add(item);
                         }
