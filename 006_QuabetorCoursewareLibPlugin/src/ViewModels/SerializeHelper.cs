@@ -144,7 +144,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                 {
                     string strokeRelationshipID = Guid.NewGuid().ToString();
                     // The stroke file is named by OrderNum, so two pages with the same OrderNum
-                    // share one target path. Only the first is queued for copying.
+                    // share one target path. The last one queued overwrites the others.
                     string targetFile = string.Format("Resources\\Strokes\\Slide{0}.isf", page.OrderNum);
 
                     CopyFile(strokeRelationshipID, page.PaintPath, targetFile);
@@ -191,8 +191,8 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     var guid = Guid.NewGuid().ToString();
                     resourceElement.Add(new XElement("Url", guid));
                     // Target paths use only the source file name, so two different sources with
-                    // the same name in one folder map to one package file. Whichever is already
-                    // present, or queued first, is the one kept.
+                    // the same name in one folder map to one package file. Whichever is queued
+                    // last is the one kept.
                     string targetFile = string.Format("Resources\\SlideResources\\{0}", Path.GetFileName(pageFile.FilePath));
                     CopyFile(guid, pageFile.FilePath, targetFile);
                     resourceRootElement.Add(resourceElement);
@@ -502,7 +502,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     );
             // MaterialPath must be non-empty, because the image is always copied, unlike the
             // optional audio.
-            string targetFile = string.Format("Resources\\Materials\\Pictrues\\{0}", Path.GetFileName(element.MaterialPath));
+            string targetFile = string.Format("Resources\\Materials\\Pictrues\\{0}\\{1}", element.Id, Path.GetFileName(element.MaterialPath));
             CopyFile(guid, element.MaterialPath, targetFile);
 
 
@@ -627,10 +627,9 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         }
 
         /// <summary>
-        /// Records the package ID for a file and, when the target does not yet exist in the
-        /// package, queues the copy in relationshipList. No bytes are copied here; the caller reads
-        /// GetRelationshipList and does the copy. A target already on disk is not queued again, so
-        /// a changed source with the same file name keeps the old package copy.
+        /// Records the package ID for a file and queues the copy in relationshipList. No bytes are
+        /// copied here; the caller reads GetRelationshipList and does the copy. A target already on
+        /// disk is queued too; the caller skips the download when its length matches the source.
         /// </summary>
         private static void CopyFile(string id, string sourceFile, string targetFile)
         {
@@ -642,17 +641,14 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
 
                 if (!Directory.Exists(saveDir))
                     Directory.CreateDirectory(saveDir);
-                if (!File.Exists(saveFile1))
+                relationshipList.Add(new RelationshipModel()
                 {
-                    relationshipList.Add(new RelationshipModel()
-                    {
-                        Id = id,
-                        SourceFile = sourceFile,
-                        TargetFile = saveFile1
-                    });
-                }
-                // Every call adds a relationship, even when the copy is skipped, so each XML
-                // reference stays resolvable. The IDs are fresh GUIDs, so Add does not collide.
+                    Id = id,
+                    SourceFile = sourceFile,
+                    TargetFile = saveFile1
+                });
+                // Every call adds a relationship, so each XML reference stays resolvable. The IDs
+                // are fresh GUIDs, so Add does not collide.
                 // Any exception, including one from creating the folder, is logged, and the
                 // element still carries an ID that has no Relationship entry.
                 relationships.Add(id, targetFile);
