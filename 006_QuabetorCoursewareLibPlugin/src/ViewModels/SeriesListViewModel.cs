@@ -137,7 +137,16 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     {
                         LoadStudioSeriesList();
                     }
-                }, ConfigBase.CancellationToken.Token);
+                }, ConfigBase.CancellationToken.Token).ContinueWith(t =>
+                {
+                    if (t.Exception != null || t.IsCanceled)
+                    {
+                        seriesListWindow.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(delegate
+                        {
+                            seriesListWindow.spSprocket.Visibility = Visibility.Hidden;
+                        }));
+                    }
+                });
             }
         }
         #endregion
