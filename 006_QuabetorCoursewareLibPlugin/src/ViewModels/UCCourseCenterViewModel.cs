@@ -181,12 +181,10 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     // The parameter must be the UCCourseCenter itself, because its named parts are
                     // reached directly afterwards.
                     ucCourseCenter = (UCCourseCenter)x;
-                    ucCourseCenter.Unloaded+=(sender,e)=> {
-                        // This cancels the shared token on unload, so pending loads and their
-                        // item-adding loops stop after the page is gone.
-                        ConfigBase.CancellationToken.Cancel();
-                    };
+                    ucCourseCenter.Unloaded -= UCCourseCenter_Unloaded;
+                    ucCourseCenter.Unloaded += UCCourseCenter_Unloaded;
                     ejiangProgressBar = (EJiangSprocketProgressBar)ucCourseCenter.FindName("ejiangProgressBar");
+                    ucCourseCenter.scrollViewer.ScrollChanged -= ScrollViewer_ScrollChanged;
                     ucCourseCenter.scrollViewer.ScrollChanged += ScrollViewer_ScrollChanged;
                     Init();
                 });
@@ -405,6 +403,16 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
 
                 });
             } }
+        /// <summary>
+        /// 页面Unloaded事件
+        /// </summary>
+        private void UCCourseCenter_Unloaded(object sender, RoutedEventArgs e)
+        {
+            // This cancels the shared token on unload, so pending loads and their
+            // item-adding loops stop after the page is gone.
+            ConfigBase.CancellationToken.Cancel();
+        }
+
         /// <summary>
         /// 滚动事件
         /// </summary>
