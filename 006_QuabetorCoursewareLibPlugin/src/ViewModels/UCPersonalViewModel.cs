@@ -223,6 +223,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     case E_MessageType.取消收藏课件:
                         if (ucPersonal.rBtnMyCollect.IsChecked.Value)
                         {
+                            startNum = 1;
                             Task.Factory.StartNew(() =>
                             {
                                 // The count runs before the list, sequentially, inside one task.
@@ -239,6 +240,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     case E_MessageType.删除课件:
                         if (ucPersonal.rBtnMyCourseware.IsChecked.Value)
                         {
+                            startNum = 1;
                             Task.Factory.StartNew(() =>
                             {
                                 LoadMyCoursewareCount();
@@ -271,6 +273,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
 
                     ejiangProgressBar = (EJiangSprocketProgressBar)ucPersonal.FindName("ejiangProgressBar");
 
+                    ucPersonal.scrollViewer.ScrollChanged -= ScrollViewer_ScrollChanged;
                     ucPersonal.scrollViewer.ScrollChanged += ScrollViewer_ScrollChanged;
                     Init();
                 });
