@@ -287,6 +287,9 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     // around each load.
                     ejiangProgressBar = (EJiang.CustomControlLibrary.EJiangSprocketProgressBar)ucSchool.FindName("ejiangProgressBar");
 
+                    ucSchool.scrollViewer.ScrollChanged -= ScrollViewer_ScrollChanged;
+                    ucSchool.cBoxOrderType.DropDownClosed -= CBoxOrderType_DropDownClosed;
+                    ucSchool.cBoxOrderType.DropDownOpened -= CBoxOrderType_DropDownOpened;
                     ucSchool.scrollViewer.ScrollChanged += ScrollViewer_ScrollChanged;
                     ucSchool.cBoxOrderType.DropDownClosed += CBoxOrderType_DropDownClosed;
                     ucSchool.cBoxOrderType.DropDownOpened += CBoxOrderType_DropDownOpened;
@@ -459,7 +462,9 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             if (!selectedOrderType.Equals(order))
             {
                 ejiangProgressBar.Visibility = Visibility.Visible;
-                // This load keeps the current startNum and does not reset the token.
+                // This load starts again from the first page with a new token.
+                ConfigBase.ResetCancellationTokenSource();
+                startNum = 1;
                 Task.Factory.StartNew(LoadCoursewareList).ContinueWith(t =>
                 {
                     ucSchool.Dispatcher.Invoke(new Action(() =>
@@ -737,6 +742,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             // The range asked for is startNum to startNum + onePageNum, so with a page size of 10
             // the first request is 1..11 and the next 11..21; both ends go to the server as given.
             int endNum = startNum + onePageNum;
+            var tokenSource = ConfigBase.CancellationToken;
             Dictionary<string, string> d = new Dictionary<string, string>();
             d.Add("teacherId", ConfigBase.TeacherId);
             d.Add("seriesId", SelectedSeries == null ? string.Empty : SelectedSeries.Id);
@@ -753,6 +759,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             // run on a worker.
             ucSchool.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {
+                if (!ReferenceEquals(tokenSource, ConfigBase.CancellationToken)) return;
                 if (CoursewareList == null)
                 {
                     CoursewareList = new ObservableCollection<CourseListModel>();
