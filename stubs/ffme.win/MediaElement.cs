@@ -1,5 +1,5 @@
 // Stand-in for Unosquare.FFME.MediaElement (FFME, ffmpeg-based WPF player, assembly ffme.win): shows the media through WPF's own MediaElement
-// (paused on its first frame) and reads the video codec with the ffprobe found in FFmpegDirectory.
+// (paused on its first frame), reports MediaOpened once a source is set, and reads the video codec with the ffprobe found in FFmpegDirectory.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -24,6 +24,9 @@ namespace Unosquare.FFME
             Content = element;
         }
 
+        /// <summary>Raised on the UI thread after a new Source is set; the stand-in opens no media of its own.</summary>
+        public event EventHandler MediaOpened;
+
         /// <summary>Folder holding ffmpeg.exe and ffprobe.exe.</summary>
         public static string FFmpegDirectory { get; set; }
 
@@ -36,6 +39,10 @@ namespace Unosquare.FFME
                 source = value;
                 videoCodec = null;
                 element.Source = value;
+                if (value != null)
+                {
+                    Dispatcher.BeginInvoke(new Action(() => MediaOpened?.Invoke(this, EventArgs.Empty)));
+                }
             }
         }
 

@@ -64,6 +64,14 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
 
             btnSelect.Click += BtnSelect_Click;
 
+            media.MediaOpened += (sender, e) =>
+            {
+                if (!bgWorker.IsBusy)
+                {
+                    bgWorker.RunWorkerAsync(media.VideoCodec);
+                }
+            };
+
             btnOK.Click += BtnOK_Click;
             btnCancel.Click += BtnCancel_Click;
 
@@ -97,6 +105,11 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
         }
         private void BtnSelect_Click(object sender, RoutedEventArgs e)
         {
+            if (bgWorker.IsBusy)
+            {
+                return;
+            }
+
             Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog();
             op.Multiselect = false;
             op.Filter = ConfigBase.VideoFilter;
@@ -125,12 +138,9 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
                     VideoPath = ConfigBase.SoftConfigInfo.PathNotice + vPath,
                 };
 
-                // DoWork reads media.VideoCodec, so the source has to be assigned before the
-                // worker starts.
+                // The worker starts once the media has opened, with its video codec as the
+                // argument.
                 media.Source = new Uri(localPath);
-
-                // If a selection is made while the worker is still busy, this call throws.
-                bgWorker.RunWorkerAsync();
 
                 btnSelect.Content = Application.Current.Resources["ReSelect"].ToString();
                 gridVideo.Visibility = Visibility.Visible;
@@ -142,7 +152,8 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
             try
             {
                 // 判断是否需要转换
-                var isChange = media.VideoCodec.ToLower() != "h264" && media.VideoCodec.ToLower() != "h265";
+                var codec = (e.Argument as string ?? string.Empty).ToLower();
+                var isChange = codec != "h264" && codec != "h265";
                 if (isChange)
                 {
                     // 目标目录，转换后的目标文件路径
