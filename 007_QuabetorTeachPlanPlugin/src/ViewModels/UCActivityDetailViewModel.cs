@@ -538,9 +538,9 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                 return new RelayCommand<object>(x =>
                 {
                     TeachNoteModel noteModel = (TeachNoteModel)x;
-                    // Whole-week activities pass their own date, and other activities pass today.
+                    // Whole-week activities pass today, and other activities pass their own date.
                     // AddNoteCommand uses the same rule.
-                    UCNoteDetail ucNoteDetail = new UCNoteDetail(noteModel, this.Activity.IsWholeWeek, TimeList, this.Activity.IsWholeWeek ? Activity.ActivityDate : System.DateTime.Now);
+                    UCNoteDetail ucNoteDetail = new UCNoteDetail(noteModel, this.Activity.IsWholeWeek, TimeList, this.Activity.IsWholeWeek ? System.DateTime.Now : Activity.ActivityDate);
                     ucNoteDetail.UpdateNoteComplated += (sender, title, content, activityDate) =>
                                  {
                                      noteModel.Title = title;
@@ -609,7 +609,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             {
                 return new RelayCommand(() =>
                     {
-                        var ucAddNote = new UCAddNote(Activity.Id, string.Format("{0}-{1}{2}", Activity.ActivityName, Activity.TeacherName, Application.Current.Resources["TeachNote"]), Activity.IsWholeWeek, TimeList, Activity.IsWholeWeek ? Activity.ActivityDate : System.DateTime.Now);
+                        var ucAddNote = new UCAddNote(Activity.Id, string.Format("{0}-{1}{2}", Activity.ActivityName, Activity.TeacherName, Application.Current.Resources["TeachNote"]), Activity.IsWholeWeek, TimeList, Activity.IsWholeWeek ? System.DateTime.Now : Activity.ActivityDate);
                         var childWindow = new SideTemplateWindow();
                         childWindow.Owner = Window.GetWindow(this.ucActivityDetail);
                         childWindow.Title = Application.Current.Resources["AddTeachNote"].ToString();
