@@ -209,6 +209,10 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                     {
                         EJiangMessageBox.Show(Application.Current.Resources["SelectActivityType"].ToString());
                     }
+                    else if (SelectedType.IsMerge != 1 && SelectedTime == null)
+                    {
+                        EJiangMessageBox.Show("请选择活动时间！");
+                    }
                     else
                     {
                         AddActivityModel model = new AddActivityModel()
