@@ -567,6 +567,10 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             {
                 return new RelayCommand(() =>
                 {
+                    if (Theme == null)
+                    {
+                        return;
+                    }
                     UCThemeDetail uc = new UCThemeDetail(Theme.Id);
                     templateWindow = new ModuleTemplateWindow(Application.Current.Resources["ActivityTheme"].ToString(), uc);
                     templateWindow.Owner = Window.GetWindow(ucPlanList);
