@@ -25,6 +25,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         /// </summary>
         int startNum = 1;
         int onePageNum = ConfigBase.OnePageCount;
+        bool isLoading;
 
         /// <summary>
         /// 关注列表窗体
@@ -257,13 +258,14 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
 
             // ExtentHeightChange 0 skips scroll events caused by new rows growing the list, so one
             // bottom reach loads one page.
-            if (isToBottomLine && e.ExtentHeightChange == 0)
+            if (isToBottomLine && e.ExtentHeightChange == 0 && !isLoading)
             {
                 followListWindow.spSprocket.Visibility = Visibility.Visible;
                 followListWindow.txtNoData.Visibility = Visibility.Hidden;
                 // The page start moves forward before the request; e.g. with a page size of 20,
                 // the second load asks for rows 21 to 41.
                 startNum = startNum + onePageNum;
+                isLoading = true;
                 Task.Factory.StartNew(() =>
                 {
                     if (FilterType == 0)
@@ -274,7 +276,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     {
                         LoadMyFollowList();
                     }
-                }, ConfigBase.CancellationToken.Token);
+                }, ConfigBase.CancellationToken.Token).ContinueWith(t => isLoading = false);
             }
         }
 

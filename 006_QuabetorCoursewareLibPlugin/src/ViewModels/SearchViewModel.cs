@@ -29,6 +29,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         /// </summary>
         private int startNum = 1;
         private int onePageNum = ConfigBase.OnePageCount;
+        private bool isLoading;
         private DicModel selectedSource = null;
         private DicModel grade = null;
         private DicModel subject = null;
@@ -338,14 +339,15 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             }
 
             //判断滚动到底
-            if (b && e.ExtentHeightChange == 0)
+            if (b && e.ExtentHeightChange == 0 && !isLoading)
             {
                 searchWindow.spSprocket.Visibility = Visibility.Visible;
                 searchWindow.txtNoData.Visibility = Visibility.Hidden;
                 // Paging advances by one page size. For example, with a page size of 20, startNum
                 // goes 1 → 21 → 41.
                 startNum += onePageNum;
-                Task.Factory.StartNew(LoadCoursewareList, ConfigBase.CancellationToken.Token);
+                isLoading = true;
+                Task.Factory.StartNew(LoadCoursewareList, ConfigBase.CancellationToken.Token).ContinueWith(t => isLoading = false);
             }
         }
 

@@ -31,6 +31,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         /// 页数
         /// </summary>
         private int onePageNum = ConfigBase.OnePageCount;
+        private bool isLoading;
         /// <summary>
         /// 系列课程model
         /// </summary>
@@ -117,7 +118,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             // ExtentHeightChange must be zero so that a scroll event caused by the list growing
             // after a page is appended does not itself request another page. Only a scroll by the
             // user that lands on the bottom loads more.
-            if (isArrivedBottom && e.ExtentHeightChange == 0)
+            if (isArrivedBottom && e.ExtentHeightChange == 0 && !isLoading)
             {
                 seriesListWindow.spSprocket.Visibility = Visibility.Visible;
                 seriesListWindow.txtNoData.Visibility = Visibility.Hidden;
@@ -126,6 +127,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                 // run. With a page size of 10, the first request is 0 to 10 and the next is 10 to
                 // 20.
                 startNum += onePageNum;
+                isLoading = true;
                 Task.Factory.StartNew(() =>
                 {
                     //热门课程系列，存在则追加
@@ -139,6 +141,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     }
                 }, ConfigBase.CancellationToken.Token).ContinueWith(t =>
                 {
+                    isLoading = false;
                     if (t.Exception != null || t.IsCanceled)
                     {
                         seriesListWindow.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(delegate

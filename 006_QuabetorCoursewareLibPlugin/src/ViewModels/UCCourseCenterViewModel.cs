@@ -47,6 +47,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         /// 记录当前页最后一条Id，首次加载为空
         /// </summary>
         private string lastId = string.Empty;
+        private bool isLoading;
 
         /// <summary>
         /// 课件列表
@@ -454,7 +455,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             // A zero ExtentHeightChange means the user scrolled, rather than appended items
             // growing the content. Without this check, each page landing at the bottom would
             // request the next one in a loop.
-            if (isLoadNext && e.ExtentHeightChange == 0)
+            if (isLoadNext && e.ExtentHeightChange == 0 && !isLoading)
             {
                 // The bottom spinner replaces the no-data hint while the next page loads. The
                 // loader hides the spinner again on the UI thread.
@@ -466,15 +467,16 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                     lastId = CoursewareList.Last().Id;
                 else
                     lastId = string.Empty;
+                isLoading = true;
                 if (ucCourseCenter.rbtnAll.IsChecked == true)
                 {
                     // This passes the current token, so a later reset or unload cancels this page
                     // request if it has not started yet.
-                    Task.Factory.StartNew(LoadCoursewareList, ConfigBase.CancellationToken.Token);
+                    Task.Factory.StartNew(LoadCoursewareList, ConfigBase.CancellationToken.Token).ContinueWith(t => isLoading = false);
                 }
                 else
                 {
-                    Task.Factory.StartNew(LoadFollowCoursewareList, ConfigBase.CancellationToken.Token);
+                    Task.Factory.StartNew(LoadFollowCoursewareList, ConfigBase.CancellationToken.Token).ContinueWith(t => isLoading = false);
                 }
 
             }

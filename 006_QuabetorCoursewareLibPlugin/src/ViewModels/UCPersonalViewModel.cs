@@ -152,6 +152,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         /// </summary>
         int startNum = 1;
         int onePageNum = ConfigBase.OnePageCount;
+        bool isLoading;
         bool canPreWeek = false;
         /// <summary>
         /// 是否可切换到上一周
@@ -651,7 +652,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             // ExtentHeightChange must be 0 so a scroll event caused by newly appended rows growing
             // the extent does not trigger another page. Only a user scroll that reaches the bottom
             // does.
-            if (isScrollBottom && e.ExtentHeightChange == 0)
+            if (isScrollBottom && e.ExtentHeightChange == 0 && !isLoading)
             {
                 ucPersonal.spSprocket.Visibility = Visibility.Visible;
                 ucPersonal.txtNoData.Visibility = Visibility.Collapsed;
@@ -1170,6 +1171,8 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             {
                 task = new Task(() => LoadViewRecordList(), ConfigBase.CancellationToken.Token);
             }
+            isLoading = true;
+            task.ContinueWith(t => isLoading = false);
             task.Start();
         }
 

@@ -24,6 +24,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
 
         int startNum = 1;
         int onePageNum = ConfigBase.OnePageCount;
+        bool isLoading;
 
         #region 属性
 
@@ -430,16 +431,17 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             // The next page loads only when the scroll is at the very bottom and the extent height
             // did not change in this event, so growth of the list from added items does not itself
             // count as reaching the bottom.
-            if (flag && e.ExtentHeightChange == 0) //到底部
+            if (flag && e.ExtentHeightChange == 0 && !isLoading) //到底部
             {
                 ucSchool.spSprocket.Visibility = Visibility.Visible;
                 ucSchool.txtNoData.Visibility = Visibility.Hidden;
                 // startNum moves forward before the task starts, so LoadCoursewareList asks for
                 // the range after the last one.
                 startNum = startNum + onePageNum;
+                isLoading = true;
                 // The request takes the current shared token, so a reload or unload that cancels
                 // it stops pages still waiting to start.
-                Task.Factory.StartNew(LoadCoursewareList, ConfigBase.CancellationToken.Token);
+                Task.Factory.StartNew(LoadCoursewareList, ConfigBase.CancellationToken.Token).ContinueWith(t => isLoading = false);
             }
         }
         #endregion

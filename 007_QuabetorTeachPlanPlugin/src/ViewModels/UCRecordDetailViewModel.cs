@@ -40,6 +40,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             }
         }
         private int startNum = 1;
+        private bool isLoading;
         private int onePageNum = ConfigBase.OnePageCount;
         /// <summary>
         /// The view passes itself as the parameter; the progress bar and scroll handler must be
@@ -114,7 +115,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             {
                 isLoadNewData = false;
             }
-            if (isLoadNewData && e.ExtentHeightChange == 0)
+            if (isLoadNewData && e.ExtentHeightChange == 0 && !isLoading)
             {
                 // Example: with a page size of 10, startNum goes 1, 11, 21; the request range is
                 // then 11..21.
@@ -129,11 +130,13 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
         /// </summary>
         private void LoadData()
         {
+            isLoading = true;
             ejiangProgressBar.Visibility = Visibility.Visible;
             Task.Factory.StartNew(LoadRecordList).ContinueWith(t =>
             {
                 ucRecordDetail.Dispatcher.Invoke(new Action(() => {
                     ejiangProgressBar.Visibility = Visibility.Hidden;
+                    isLoading = false;
                 }));
             });
         }

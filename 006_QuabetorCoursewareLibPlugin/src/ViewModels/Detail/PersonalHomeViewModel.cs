@@ -70,6 +70,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
         /// 上次下标Id
         /// </summary>
         private string lastId = string.Empty;
+        private bool isLoading;
         /// <summary>
         /// 一页加载的数量
         /// </summary>
@@ -368,7 +369,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                 // Scroll events raised because the content grew (new items arriving) have a
                 // nonzero ExtentHeightChange and are ignored here. Appending a page therefore does
                 // not immediately trigger another load.
-                if (e.ExtentHeightChange == 0)
+                if (e.ExtentHeightChange == 0 && !isLoading)
                 {
                     // Paging needs an existing last item to use as the cursor, so nothing loads
                     // while the list is null or empty.
@@ -379,7 +380,8 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                         // The Id of the last shown item is the paging cursor. The server is asked
                         // for the page that follows it.
                         lastId = CoursewareList.Last().Id;
-                        Task.Factory.StartNew(LoadCoursewareList, ConfigBase.CancellationToken.Token);
+                        isLoading = true;
+                        Task.Factory.StartNew(LoadCoursewareList, ConfigBase.CancellationToken.Token).ContinueWith(t => isLoading = false);
                     }
                 }
             }

@@ -35,6 +35,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
         /// 最后一个评论的id
         /// </summary>
         private string lastId = string.Empty;
+        private bool isLoading;
 
         /// <summary>
         /// 评论内容
@@ -358,7 +359,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
 
             //如果是拉内容变大的话不起作用，因为默认一启动就是这样，只有内容变大的时候为0
 
-            if (status && e.ExtentHeightChange == 0)
+            if (status && e.ExtentHeightChange == 0 && !isLoading)
             {
                 ucComment.spSprocket.Visibility = Visibility.Visible;
                 ucComment.txtNoData.Visibility = Visibility.Hidden;
@@ -372,7 +373,8 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                 {
                     lastId = string.Empty;
                 }
-                Task.Factory.StartNew(LoadCommentList, ConfigBase.CancellationToken.Token);
+                isLoading = true;
+                Task.Factory.StartNew(LoadCommentList, ConfigBase.CancellationToken.Token).ContinueWith(t => isLoading = false);
             }
         }
 
