@@ -210,7 +210,7 @@ namespace ClassPlat.ViewModels
                     JsonHelper.ToJson(submodel));
                 if (result != null)
                 {
-                    LoginResultModel model = (LoginResultModel)JsonHelper.ToObject<LoginResultModel>(result.ToString());
+                    LoginResultModel model = JsonHelper.ToObject<LoginResultModel>(result.ToString());
                     return model;
                 }
 

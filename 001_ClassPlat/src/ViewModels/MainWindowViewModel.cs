@@ -1263,7 +1263,7 @@ namespace ClassPlat.ViewModels
                 List<TeacherClassModel> cl = null;
                 if (!string.IsNullOrEmpty(json))
                 {
-                    cl = (List<TeacherClassModel>)JsonHelper.ToObject<List<TeacherClassModel>>(json);
+                    cl = JsonHelper.ToObject<List<TeacherClassModel>>(json);
                     returnDic["ClassList"] = new ReturnDicModel(cl, json, false);
                 }
 
@@ -1278,7 +1278,7 @@ namespace ClassPlat.ViewModels
                     json = APIHelper.GetCache(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.GetSemesterByClass, d);
                     if (!string.IsNullOrEmpty(json))
                     {
-                        SemesterModel semesterModel = (SemesterModel)JsonHelper.ToObject<SemesterModel>(json);
+                        SemesterModel semesterModel = JsonHelper.ToObject<SemesterModel>(json);
                         returnDic["SemesterModel"] = new ReturnDicModel(semesterModel, json, false);
                     }
                 }
@@ -1331,7 +1331,7 @@ namespace ClassPlat.ViewModels
                 // checks here test for null and not for an empty string.
                 if (json != null)
                 {
-                    cl = (List<TeacherClassModel>)JsonHelper.ToObject<List<TeacherClassModel>>(json.ToString());
+                    cl = JsonHelper.ToObject<List<TeacherClassModel>>(json.ToString());
                     // IsSameWithCache is true only when a cached entry existed and its JSON text
                     // matches the live text exactly; a missing cache counts as changed, so the UI
                     // is always refreshed then.
@@ -1347,7 +1347,7 @@ namespace ClassPlat.ViewModels
                     json = APIHelper.Get(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.GetSemesterByClass, d);
                     if (json != null)
                     {
-                        SemesterModel semesterModel = (SemesterModel)JsonHelper.ToObject<SemesterModel>(json.ToString());
+                        SemesterModel semesterModel = JsonHelper.ToObject<SemesterModel>(json.ToString());
                         returnDic["SemesterModel"] = new ReturnDicModel(semesterModel, json.ToString(), tempResult["SemesterModel"] != null && json.ToString() == tempResult["SemesterModel"].JsonValue);
                     }
                 }
@@ -1398,7 +1398,7 @@ namespace ClassPlat.ViewModels
                 var json = APIHelper.GetCache(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.GetSemesterByClass, d);
                 if (!string.IsNullOrEmpty(json))
                 {
-                    SemesterModel semesterModel = (SemesterModel)JsonHelper.ToObject<SemesterModel>(json);
+                    SemesterModel semesterModel = JsonHelper.ToObject<SemesterModel>(json);
                     return new ReturnDicModel(semesterModel, json, false);
                 }
                 return null;
@@ -1429,7 +1429,7 @@ namespace ClassPlat.ViewModels
                     var json = APIHelper.Get(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.GetSemesterByClass, d);
                     if (json != null)
                     {
-                        SemesterModel semesterModel = (SemesterModel)JsonHelper.ToObject<SemesterModel>(json.ToString());
+                        SemesterModel semesterModel = JsonHelper.ToObject<SemesterModel>(json.ToString());
                         // The same exact-text comparison as in Init: a matching response skips the
                         // reload below.
                         return new ReturnDicModel(semesterModel, json.ToString(), t.Result != null && json.ToString() == t.Result.JsonValue);
@@ -1768,7 +1768,7 @@ namespace ClassPlat.ViewModels
                 // Everything after this point, including every later ApiUrl lookup, relies on
                 // SoftConfigInfo being filled here; when the request returns null it stays at
                 // whatever value it had before.
-                SoftInfoModel stm = (SoftInfoModel)JsonHelper.ToObject<SoftInfoModel>(task.Result.ToString());
+                SoftInfoModel stm = JsonHelper.ToObject<SoftInfoModel>(task.Result.ToString());
                 ConfigBase.SoftConfigInfo = stm;
                 if (stm.NewVersion != null)
                 {

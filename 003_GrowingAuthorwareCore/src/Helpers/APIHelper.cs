@@ -57,7 +57,7 @@ namespace Growing.AuthorwareCore.Helpers
             var result = APIHelper.Get(ConfigBase.SoftAPIWebSite, APIMethod.GetServerTime, parameters, false);
             if (result != null)
             {
-                var ts = (List<string>)JsonHelper.ToObject<List<string>>(result.ToString());
+                var ts = JsonHelper.ToObject<List<string>>(result.ToString());
                 var serverTime = Convert.ToDateTime(ts[0]);
                 _ = ts[1];
                 TimeOffTicks = serverTime.Ticks - DateTime.UtcNow.Ticks;

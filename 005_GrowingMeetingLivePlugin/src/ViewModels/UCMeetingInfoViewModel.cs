@@ -211,7 +211,7 @@ namespace Growing.MeetingLivePlugin.ViewModels
                 object o = APIHelper.Get(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.GetMeetingInfo, p);
                 if (o != null)
                 {
-                    MeetingInfoModel model = (MeetingInfoModel)JsonHelper.ToObject<MeetingInfoModel>(o.ToString());
+                    MeetingInfoModel model = JsonHelper.ToObject<MeetingInfoModel>(o.ToString());
                     return model;
                 }
                 else { return null; }

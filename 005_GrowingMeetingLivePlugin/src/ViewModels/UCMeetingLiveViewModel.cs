@@ -149,7 +149,7 @@ namespace Growing.MeetingLivePlugin.ViewModels
                 object o = APIHelper.Get(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.GetMeetingList, p);
                 if (o != null)
                 {
-                    List<MeetingListModel> list = (List<MeetingListModel>)JsonHelper.ToObject<List<MeetingListModel>>(o.ToString());
+                    List<MeetingListModel> list = JsonHelper.ToObject<List<MeetingListModel>>(o.ToString());
                     return list;
                 }
                 return null;

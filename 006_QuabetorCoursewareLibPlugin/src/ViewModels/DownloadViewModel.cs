@@ -274,7 +274,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                 object json = APIHelper.GetWithJWT(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.GetCoursewareInfo, dic);
                 if (json != null)
                 {
-                    obj = (CoursewareModel)JsonHelper.ToObject<CoursewareModel>(json.ToString());
+                    obj = JsonHelper.ToObject<CoursewareModel>(json.ToString());
                 }
                 return obj;
             }).ContinueWith(t =>

@@ -324,7 +324,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             List<FollowListModel> list = null;
             if (obj != null)
             {
-                list = (List<FollowListModel>)JsonHelper.ToObject<List<FollowListModel>>(obj.ToString());
+                list = JsonHelper.ToObject<List<FollowListModel>>(obj.ToString());
             }
 
             // Changes to the bound collection are made on the list's dispatcher, since this method
@@ -390,7 +390,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             List<FollowListModel> list = null;
             if (obj != null)
             {
-                list = (List<FollowListModel>)JsonHelper.ToObject<List<FollowListModel>>(obj.ToString());
+                list = JsonHelper.ToObject<List<FollowListModel>>(obj.ToString());
             }
 
             // Same UI-thread rule as the recommended list: the bound collection is changed only on

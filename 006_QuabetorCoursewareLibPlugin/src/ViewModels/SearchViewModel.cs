@@ -384,7 +384,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             // A null response leaves the previous SearchResult and selections unchanged.
             if (obj != null)
             {
-                model = (SearchResultModel)JsonHelper.ToObject<SearchResultModel>(obj.ToString());
+                model = JsonHelper.ToObject<SearchResultModel>(obj.ToString());
             }
 
             searchWindow.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => {
@@ -441,7 +441,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             List<CourseListModel> list = null;
             if (obj != null)
             {
-                list = (List<CourseListModel>)JsonHelper.ToObject<List<CourseListModel>>(obj.ToString());
+                list = JsonHelper.ToObject<List<CourseListModel>>(obj.ToString());
             }
 
             // The collection is changed on the UI thread because it is bound to the list control,

@@ -201,7 +201,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             // A null response leaves courseSeriesList null, so no items are added.
             if (json != null)
             {
-                courseSeriesList = (List<CourseSeriesListModel>)JsonHelper.ToObject<List<CourseSeriesListModel>>(json.ToString());
+                courseSeriesList = JsonHelper.ToObject<List<CourseSeriesListModel>>(json.ToString());
             }
             // Invoke blocks this worker thread until the collection is updated. The collection is
             // bound to the list, so it is changed only on the dispatcher thread.
@@ -260,7 +260,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             List<CourseSeriesListModel> courseSeriesList = null;
             if (json != null)
             {
-                courseSeriesList = (List<CourseSeriesListModel>)JsonHelper.ToObject<List<CourseSeriesListModel>>(json.ToString());
+                courseSeriesList = JsonHelper.ToObject<List<CourseSeriesListModel>>(json.ToString());
             }
             // BeginInvoke queues the update and returns at once, so this worker does not wait for
             // the list to change.

@@ -784,7 +784,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             List<WeekCourseListModel> model = null;
             if (result != null)
             {
-                model = (List<WeekCourseListModel>)JsonHelper.ToObject<List<WeekCourseListModel>>(result.ToString());
+                model = JsonHelper.ToObject<List<WeekCourseListModel>>(result.ToString());
             }
 
             // Bound collections are changed only on the UI thread, hence the dispatch. Background
@@ -842,7 +842,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                 }
                 if (result != null)
                 {
-                    List<CourseListModel> model = (List<CourseListModel>)JsonHelper.ToObject<List<CourseListModel>>(result.ToString());
+                    List<CourseListModel> model = JsonHelper.ToObject<List<CourseListModel>>(result.ToString());
                     foreach (var m in model)
                     {
                         if (!ConfigBase.CancellationToken.IsCancellationRequested)
@@ -879,7 +879,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                 }
                 if (result != null)
                 {
-                    List<CourseCommentListModel> model = (List<CourseCommentListModel>)JsonHelper.ToObject<List<CourseCommentListModel>>(result.ToString());
+                    List<CourseCommentListModel> model = JsonHelper.ToObject<List<CourseCommentListModel>>(result.ToString());
                     foreach (var m in model)
                     {
                         if (!ConfigBase.CancellationToken.IsCancellationRequested)
@@ -933,7 +933,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             List<CourseListModel> model = null;
             if (result != null)
             {
-                model = (List<CourseListModel>)JsonHelper.ToObject<List<CourseListModel>>(result.ToString());
+                model = JsonHelper.ToObject<List<CourseListModel>>(result.ToString());
             }
             ucPersonal.lsMyCourseware.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {
@@ -1012,7 +1012,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             List<CourseListModel> model = null;
             if (result != null)
             {
-                model = (List<CourseListModel>)JsonHelper.ToObject<List<CourseListModel>>(result.ToString());
+                model = JsonHelper.ToObject<List<CourseListModel>>(result.ToString());
             }
             ucPersonal.lsMyCollect.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {
@@ -1061,7 +1061,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             List<CourseRecordListModel> model = null;
             if (result != null)
             {
-                model = (List<CourseRecordListModel>)JsonHelper.ToObject<List<CourseRecordListModel>>(result.ToString());
+                model = JsonHelper.ToObject<List<CourseRecordListModel>>(result.ToString());
             }
             ucPersonal.lsCourseRecord.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {
@@ -1110,7 +1110,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             List<CourseListModel> model = null;
             if (result != null)
             {
-                model = (List<CourseListModel>)JsonHelper.ToObject<List<CourseListModel>>(result.ToString());
+                model = JsonHelper.ToObject<List<CourseListModel>>(result.ToString());
             }
             ucPersonal.lsView.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {

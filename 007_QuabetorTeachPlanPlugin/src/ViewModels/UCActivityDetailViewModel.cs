@@ -737,7 +737,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                 // directly.
                 this.ucActivityDetail.Dispatcher.Invoke(new Action(() =>
                 {
-                    this.Activity = (ActivityInfoModel)JsonHelper.ToObject<ActivityInfoModel>(result.ToString());
+                    this.Activity = JsonHelper.ToObject<ActivityInfoModel>(result.ToString());
                     if (this.Activity != null)
                     {
                         //时间赋值
@@ -855,7 +855,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             {
                 this.ucActivityDetail.Dispatcher.Invoke(new Action(() =>
                 {
-                    var commentList = (List<CommentModel>)JsonHelper.ToObject<List<CommentModel>>(result.ToString());
+                    var commentList = JsonHelper.ToObject<List<CommentModel>>(result.ToString());
                     this.CommentList.Clear();
                     foreach (var item in commentList)
                     {
@@ -881,7 +881,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             {
                 this.ucActivityDetail.Dispatcher.Invoke(new Action(() =>
                 {
-                    var studentList = (List<HomeTaskStudentModel>)JsonHelper.ToObject<List<HomeTaskStudentModel>>(result.ToString());
+                    var studentList = JsonHelper.ToObject<List<HomeTaskStudentModel>>(result.ToString());
                     if (studentList != null)
                     {
                         this.HomeTaskStudentList.Clear();

@@ -422,7 +422,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                     // list is replaced.
                     ucNoteDetail.Dispatcher.Invoke(new Action(() =>
                     {
-                        var list = (List<CommentModel>)JsonHelper.ToObject<List<CommentModel>>(result.ToString());
+                        var list = JsonHelper.ToObject<List<CommentModel>>(result.ToString());
                         CommentList.Clear();
                         foreach (var item in list)
                         {
@@ -449,7 +449,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             object result = APIHelper.GetWithJWT(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.GetTargetStatusList, param);
             if (result != null)
             {
-                var list = (List<TargetStatusModel>)JsonHelper.ToObject<List<TargetStatusModel>>(result.ToString());
+                var list = JsonHelper.ToObject<List<TargetStatusModel>>(result.ToString());
                 ucNoteDetail.Dispatcher.Invoke(new Action(() =>
                 {
                     // A null or empty result leaves the current target list as it is, rather than

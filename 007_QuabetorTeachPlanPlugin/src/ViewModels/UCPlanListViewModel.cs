@@ -776,7 +776,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             // screen.
             if (result != null)
             {
-                TeachWeekInfoModel model = (TeachWeekInfoModel)JsonHelper.ToObject<TeachWeekInfoModel>(result.ToString());
+                TeachWeekInfoModel model = JsonHelper.ToObject<TeachWeekInfoModel>(result.ToString());
 
                 //将周计划放到7天里面
                 if (model.ActivityTypeList != null && model.ActivityTypeList.Count > 0)

@@ -161,7 +161,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                     // bound ObservableCollection must be changed on the UI thread.
                     try
                     {
-                        ThemeInfoModel themeInfo = (ThemeInfoModel)JsonHelper.ToObject<ThemeInfoModel>(JsonInfo.ToString());
+                        ThemeInfoModel themeInfo = JsonHelper.ToObject<ThemeInfoModel>(JsonInfo.ToString());
                         this.ThemeName = themeInfo.ThemeName;
                         this.GradeName = themeInfo.GradeName;
                         // Gives a range like "2024-03-01~2024-04-15"; StartDate and EndDate are

@@ -712,7 +712,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                                 PubFileModel file = null;
                                 if (result != null)
                                 {
-                                    file = (PubFileModel)JsonHelper.ToObject<PubFileModel>(result.ToString());
+                                    file = JsonHelper.ToObject<PubFileModel>(result.ToString());
                                 }
                                 courseDetailWindow.Dispatcher.BeginInvoke(new Action(() =>
                                 {
@@ -968,7 +968,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                         object result = APIHelper.PostWithJWT(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.AddCommentInCourseLib, JsonHelper.ToJson(model));
                         if (result != null)
                         {
-                            commentModel = (CommentModel)JsonHelper.ToObject<CommentModel>(result.ToString());
+                            commentModel = JsonHelper.ToObject<CommentModel>(result.ToString());
                         }
                         courseDetailWindow.Dispatcher.BeginInvoke(new Action(() =>
                         {
@@ -1039,7 +1039,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                         object result = APIHelper.PostWithJWT(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.AddReply, JsonHelper.ToJson(model));
                         if (result != null)
                         {
-                            replyModel = (ReplyModel)JsonHelper.ToObject<ReplyModel>(result.ToString());
+                            replyModel = JsonHelper.ToObject<ReplyModel>(result.ToString());
                         }
                         courseDetailWindow.Dispatcher.BeginInvoke(new Action(() =>
                         {
@@ -2020,7 +2020,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             CourseInfoModel model = null;
             if (result != null)
             {
-                model = (CourseInfoModel)JsonHelper.ToObject<CourseInfoModel>(result.ToString());
+                model = JsonHelper.ToObject<CourseInfoModel>(result.ToString());
             }
 
             // Invoke, not BeginInvoke: the worker waits here until every bound property is set.
@@ -2045,7 +2045,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                        }
                        else
                        {
-                           DownloadVM = (DownloadViewModel)JsonHelper.ToObject<DownloadViewModel>(data);
+                           DownloadVM = JsonHelper.ToObject<DownloadViewModel>(data);
                        }
                        #endregion
 
@@ -2132,7 +2132,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             List<CourseRecordListModel> modelList = null;
             if (result != null)
             {
-                modelList = (List<CourseRecordListModel>)JsonHelper.ToObject<List<CourseRecordListModel>>(result.ToString());
+                modelList = JsonHelper.ToObject<List<CourseRecordListModel>>(result.ToString());
             }
             courseDetailWindow.lsCourseRecord.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {
@@ -2206,7 +2206,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
 
             if (result != null)
             {
-                list = (List<CommentModel>)JsonHelper.ToObject<List<CommentModel>>(result.ToString());
+                list = JsonHelper.ToObject<List<CommentModel>>(result.ToString());
             }
 
             courseDetailWindow.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>

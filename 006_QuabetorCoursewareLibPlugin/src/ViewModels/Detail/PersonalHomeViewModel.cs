@@ -492,7 +492,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             PageInfoModel model = null;
             if (data != null)
             {
-                model = (PageInfoModel)JsonHelper.ToObject<PageInfoModel>(data.ToString());
+                model = JsonHelper.ToObject<PageInfoModel>(data.ToString());
             }
             // Background priority lets the page info apply after pending input and rendering work
             // on the UI thread.
@@ -553,7 +553,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             List<CourseListModel> list = null;
             if (data != null)
             {
-                list = (List<CourseListModel>)JsonHelper.ToObject<List<CourseListModel>>(data.ToString());
+                list = JsonHelper.ToObject<List<CourseListModel>>(data.ToString());
             }
             personalHomeWindow.lsCourseware.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {

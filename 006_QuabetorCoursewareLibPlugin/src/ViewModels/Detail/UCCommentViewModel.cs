@@ -140,7 +140,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
                     object result = APIHelper.PostWithJWT(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.AddCommentInCourseLib, JsonHelper.ToJson(courseCommentModel), null);
                     if (result != null)
                     {
-                        commentModel = (CommentModel)JsonHelper.ToObject<CommentModel>(result.ToString());
+                        commentModel = JsonHelper.ToObject<CommentModel>(result.ToString());
                     }
                     if (commentModel != null)
                     {
@@ -195,7 +195,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             object result = APIHelper.PostWithJWT(ConfigBase.SoftConfigInfo.ApiUrl, APIMethod.AddReply, JsonHelper.ToJson(replyModel), null);
             if (result != null)
             {
-                retModel = (ReplyModel)JsonHelper.ToObject<ReplyModel>(result.ToString());
+                retModel = JsonHelper.ToObject<ReplyModel>(result.ToString());
             }
             if (commentModel != null && retModel != null)
             {

@@ -366,7 +366,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             AddCourseBasicInfoModel model = null;
             if (result != null)
             {
-                model = (AddCourseBasicInfoModel)JsonHelper.ToObject<AddCourseBasicInfoModel>(result.ToString());
+                model = JsonHelper.ToObject<AddCourseBasicInfoModel>(result.ToString());
             }
             // BeginInvoke does not wait. The form fields are filled later on the UI thread.
             ucCoursewareInfo.Dispatcher.BeginInvoke(new Action(() =>
@@ -418,7 +418,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             {
                 if (result != null)
                 {
-                    GradeList = (List<DicModel>)JsonHelper.ToObject<List<DicModel>>(result.ToString());
+                    GradeList = JsonHelper.ToObject<List<DicModel>>(result.ToString());
                 }
             }));
         }
@@ -436,7 +436,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             {
                 if (result != null)
                 {
-                    SubjectList = (List<DicModel>)JsonHelper.ToObject<List<DicModel>>(result.ToString());
+                    SubjectList = JsonHelper.ToObject<List<DicModel>>(result.ToString());
                 }
             }));
         }
@@ -453,7 +453,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             {
                 if (result != null)
                 {
-                    RecommandTagList = (List<DicModel>)JsonHelper.ToObject<List<DicModel>>(result.ToString());
+                    RecommandTagList = JsonHelper.ToObject<List<DicModel>>(result.ToString());
                 }
             }));
         }
@@ -471,7 +471,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels.Detail
             List<string> lsResult = null;
             if (result != null)
             {
-                lsResult = (List<string>)JsonHelper.ToObject<List<string>>(result.ToString());
+                lsResult = JsonHelper.ToObject<List<string>>(result.ToString());
             }
             ucCoursewareInfo.lsSimilarTags.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
             {

@@ -101,7 +101,7 @@ namespace Quabetor.CoursewareLibPlugin.Views.Common
             if (result != null)
             {
                 // A null result leaves issueList null and the combo box keeps its items.
-                issueList = (List<DicModel>)JsonHelper.ToObject<List<DicModel>>(result.ToString());
+                issueList = JsonHelper.ToObject<List<DicModel>>(result.ToString());
             }
             // Control updates are marshalled back to the UI thread through the dispatcher.
             this.cBoxIssue.Dispatcher.BeginInvoke(new Action(() => {

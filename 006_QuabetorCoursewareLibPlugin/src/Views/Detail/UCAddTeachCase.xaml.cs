@@ -350,7 +350,7 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
 
                 if (result != null)
                 {
-                    var responseModel = (FileResponseModel)JsonHelper.ToObject<FileResponseModel>(result.ToString());
+                    var responseModel = JsonHelper.ToObject<FileResponseModel>(result.ToString());
                     // The server's StartOffset decides where the next chunk begins, so the server
                     // controls how far the upload has got.
                     startOffset = responseModel.StartOffset;
@@ -401,7 +401,7 @@ namespace Quabetor.CoursewareLibPlugin.Views.Detail
 
             if (result != null)
             {
-                var responseModel = (FileResponseModel)JsonHelper.ToObject<FileResponseModel>(result.ToString());
+                var responseModel = JsonHelper.ToObject<FileResponseModel>(result.ToString());
                 bgWorker.ReportProgress(2, 100d);
                 return;
             }
