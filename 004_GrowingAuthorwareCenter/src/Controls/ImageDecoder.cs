@@ -43,7 +43,7 @@ namespace Growing.AuthorwareCenter.Controls
 
             // Results for a url that is no longer the image's current request are dropped, so a
             // slow earlier load cannot overwrite a newer one.
-            if (info != null && info.url == u.ToString())
+            if (info != null && info.url == u)
             {
                 i.Source = b.Clone();
 

@@ -135,7 +135,7 @@ namespace Growing.AuthorwareCenter.Views.Player
                                         break;
                                     }
                                     byte[] bytes = new byte[readBytes];
-                                    int size = streamResponse.Read(bytes, 0, (int)bytes.Length);
+                                    int size = streamResponse.Read(bytes, 0, bytes.Length);
                                     if (size == 0)
                                     {
                                         if (totalBytes < 0)
