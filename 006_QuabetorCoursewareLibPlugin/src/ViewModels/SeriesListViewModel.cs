@@ -94,15 +94,15 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             ScrollViewer obj = (ScrollViewer)sender;
             bool isArrivedBottom = false;
             var verticalOffset = obj.VerticalOffset;
-            var maxVerticalOffset = obj.ViewportHeight;
-            var scrollableHeight = obj.ExtentHeight;
+            var viewportHeight = obj.ViewportHeight;
+            var extentHeight = obj.ExtentHeight;
             //已经到底部了
             if (verticalOffset != 0)
             {
                 // The bottom is reached when offset plus viewport equals the full extent, e.g.
                 // extent 1000, viewport 400, offset 600. A difference of under one unit still
                 // counts, so fractional layout sizes reach the bottom too.
-                if (Math.Abs(verticalOffset + maxVerticalOffset - scrollableHeight) < 1)
+                if (Math.Abs(verticalOffset + viewportHeight - extentHeight) < 1)
                 {
                     isArrivedBottom = true;
                 }

@@ -404,18 +404,18 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
             ScrollViewer scrollViewer = (ScrollViewer)sender;
             Boolean flag = false;
             //可垂直滚动的偏移量
-            var height = scrollViewer.VerticalOffset;
+            var offset = scrollViewer.VerticalOffset;
             //可视的高度
             var viewheigth = scrollViewer.ViewportHeight;
             //总共的高度
             var extenheigth = scrollViewer.ExtentHeight;
             // An offset of zero means nothing has been scrolled, as with a list shorter than the
             // viewport, and that never starts paging.
-            if (height != 0)
+            if (offset != 0)
             {
                 // Offset plus viewport is matched against extent within under one unit, so
                 // fractional layout sizes reach the end too.
-                if (Math.Abs(height + viewheigth - extenheigth) < 1) //下滑为最底端
+                if (Math.Abs(offset + viewheigth - extenheigth) < 1) //下滑为最底端
                 {
                     flag = true;
                 }
