@@ -312,8 +312,8 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         /// </summary>
         private void LoadRecommandFollowList()
         {
-            // endNum is startNum plus the page size, so the range spans onePageNum + 1 numbers.
-            int end = startNum + onePageNum;
+            // Both ends are included, so the range spans onePageNum numbers.
+            int end = startNum + onePageNum - 1;
 
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("teacherId", ConfigBase.TeacherId);
@@ -379,7 +379,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         private void LoadMyFollowList()
         {
             // Same paging as the recommended list, but from the user's own follows.
-            int end = startNum + onePageNum;
+            int end = startNum + onePageNum - 1;
 
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("teacherId", ConfigBase.TeacherId);

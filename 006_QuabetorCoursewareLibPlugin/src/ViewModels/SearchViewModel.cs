@@ -420,15 +420,15 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         /// 加载课件列表
         /// </summary>
         private void LoadCoursewareList() {
-            // endNum is one past the requested range under the same 1-based numbering. For
-            // example, startNum 21 with a page size of 20 gives endNum 41.
+            // endNum is the last row of the requested range under the same 1-based numbering.
+            // For example, startNum 21 with a page size of 20 gives endNum 40.
             int requestStartNum = startNum;
             var requestTokenSource = ConfigBase.CancellationToken;
             if (SelectedSource == null || SelectedGrade == null || SelectedSubject == null)
             {
                 return;
             }
-            int endNum = requestStartNum + onePageNum;
+            int endNum = requestStartNum + onePageNum - 1;
             Dictionary<string, string> courseHomeDic = new Dictionary<string, string>();
             courseHomeDic.Add("searchContent", SearchContent);
             courseHomeDic.Add("teacherId", ConfigBase.TeacherId);

@@ -191,7 +191,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         private void LoadHotSeriesList()
         {
             // The range asked for is one page wide, starting at the current startNum.
-            int endNum = startNum + onePageNum;
+            int endNum = startNum + onePageNum - 1;
             var param = new Dictionary<string, string>();
             param.Add("teacherId", ConfigBase.TeacherId);
             param.Add("startNum", startNum.ToString());
@@ -250,7 +250,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         /// </summary>
         private void LoadStudioSeriesList()
         {
-            int endNum = startNum + onePageNum;
+            int endNum = startNum + onePageNum - 1;
             var param = new Dictionary<string, string>();
             param.Add("studioId", seriesListWindow.StudioId);
             param.Add("teacherId", ConfigBase.TeacherId);

@@ -658,7 +658,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
                 ucPersonal.txtNoData.Visibility = Visibility.Collapsed;
 
                 // Advances the shared paging cursor before loading. With onePageNum 10, startNum
-                // goes 1 → 11 → 21, and each load asks for startNum..startNum+10.
+                // goes 1 → 11 → 21, and each load asks for startNum..startNum+9.
                 startNum = startNum + onePageNum;
                 // Loads into whichever tab is checked. Because startNum is no longer 1, the loader
                 // appends rather than clears.
@@ -918,12 +918,12 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         }
 
         /// <summary>
-        /// Requests items startNum..startNum+onePageNum from the server. The range width comes from
+        /// Requests items startNum..startNum+onePageNum-1 from the server. The range width comes from
         /// the configured page size.
         /// </summary>
         void LoadMyCoursewareList()
         {
-            var endNum = startNum + onePageNum;
+            var endNum = startNum + onePageNum - 1;
             Dictionary<string, string> argExtDic = new Dictionary<string, string>();
             argExtDic.Add("teacherId", ConfigBase.TeacherId);
             argExtDic.Add("startNum", startNum.ToString());
@@ -1002,7 +1002,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         /// </summary>
         void LoadMyCollectList()
         {
-            var endNum = startNum + onePageNum;
+            var endNum = startNum + onePageNum - 1;
             Dictionary<string, string> argExtDic = new Dictionary<string, string>();
             argExtDic.Add("teacherId", ConfigBase.TeacherId);
             argExtDic.Add("startNum", startNum.ToString());
@@ -1051,7 +1051,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
 
         void LoadCourseRecordList()
         {
-            var endNum = startNum + onePageNum;
+            var endNum = startNum + onePageNum - 1;
             Dictionary<string, string> argExtDic = new Dictionary<string, string>();
             argExtDic.Add("teacherId", ConfigBase.TeacherId);
             argExtDic.Add("startNum", startNum.ToString());
@@ -1100,7 +1100,7 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
 
         void LoadViewRecordList()
         {
-            var endNum = startNum + onePageNum;
+            var endNum = startNum + onePageNum - 1;
             Dictionary<string, string> argExtDic = new Dictionary<string, string>();
             argExtDic.Add("teacherId", ConfigBase.TeacherId);
             argExtDic.Add("startNum", startNum.ToString());

@@ -741,9 +741,9 @@ namespace Quabetor.CoursewareLibPlugin.ViewModels
         /// </summary>
         private void LoadCoursewareList()
         {
-            // The range asked for is startNum to startNum + onePageNum, so with a page size of 10
-            // the first request is 1..11 and the next 11..21; both ends go to the server as given.
-            int endNum = startNum + onePageNum;
+            // Both ends of the range are included, so with a page size of 10 the first request is
+            // 1..10 and the next 11..20.
+            int endNum = startNum + onePageNum - 1;
             var tokenSource = ConfigBase.CancellationToken;
             Dictionary<string, string> d = new Dictionary<string, string>();
             d.Add("teacherId", ConfigBase.TeacherId);

@@ -118,7 +118,7 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
             if (isLoadNewData && e.ExtentHeightChange == 0 && !isLoading)
             {
                 // Example: with a page size of 10, startNum goes 1, 11, 21; the request range is
-                // then 11..21.
+                // then 11..20.
                 startNum += onePageNum;
                 LoadData();
             }
@@ -146,9 +146,8 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
         /// </summary>
         private void LoadRecordList()
         {
-            // endNum is startNum plus the page size, so each request sends a range whose ends are
-            // one page apart.
-            var endNum = startNum + onePageNum;
+            // Both ends are included, so each request covers one page.
+            var endNum = startNum + onePageNum - 1;
             var dicQs = new Dictionary<string, string>();
             dicQs.Add("activityId", ucRecordDetail.ActivityId);
             dicQs.Add("classId", ConfigBase.CurrentClass.ClassId);
