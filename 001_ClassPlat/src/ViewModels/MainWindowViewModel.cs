@@ -678,8 +678,9 @@ namespace ClassPlat.ViewModels
         #region 事件
 
         /// <summary>
-        /// The three-screen strip is 3 window widths wide; the X offset is reset to -width, the
-        /// middle screen, on every resize. For example, 1200 px gives 3600 px and X = -1200.
+        /// The three-screen strip is 3 window widths wide; on every resize the held screen
+        /// animation is dropped and the X offset is set to the current screen's. For example,
+        /// 1200 px gives 3600 px and, on the middle screen, X = -1200.
         /// </summary>
         void mainWindow_SizeChanged(object sender, SizeChangedEventArgs e)
         {
@@ -694,7 +695,8 @@ namespace ClassPlat.ViewModels
             //设置控件的位置
             Canvas.SetLeft(screen, 0);
             Canvas.SetTop(screen, mainWindow.bdTop.Height);
-            ((TranslateTransform)screen.RenderTransform).X = -winWidth;
+            screen.RenderTransform.BeginAnimation(TranslateTransform.XProperty, null);
+            ((TranslateTransform)screen.RenderTransform).X = -screenNum * winWidth;
         }
 
         void cbClassList_DropDownClosed(object sender, EventArgs e)
@@ -1355,6 +1357,13 @@ namespace ClassPlat.ViewModels
             });
             continueTask2.ContinueWith((t) =>
             {
+                // A failed pass still opens the log and lifts the overlay.
+                if (t.IsFaulted)
+                {
+                    LogHelper.Open();
+                    CloseMaskWindow();
+                    return;
+                }
                 var tempResult = t.Result;
                 mainWindow.Dispatcher.Invoke(new Action(() =>
                 {

@@ -589,18 +589,25 @@ namespace ClassPlat.ViewModels
         /// <param name="iDirPath"></param>
         private void GetAllFiles(string iDirPath)
         {
-            DirectoryInfo fileDir = new DirectoryInfo(iDirPath);
-            foreach (FileInfo fileInfo in fileDir.GetFiles())
+            try
             {
-                fileTotalSize += fileInfo.Length;
-                sysConfigWindow.Dispatcher.BeginInvoke(new Action(() =>
+                DirectoryInfo fileDir = new DirectoryInfo(iDirPath);
+                foreach (FileInfo fileInfo in fileDir.GetFiles())
                 {
-                    CacheSize = FileHelper.GetFileSize(fileTotalSize);
-                }));
+                    fileTotalSize += fileInfo.Length;
+                    sysConfigWindow.Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        CacheSize = FileHelper.GetFileSize(fileTotalSize);
+                    }));
+                }
+                foreach (DirectoryInfo secondDir in fileDir.GetDirectories())
+                {
+                    GetAllFiles(secondDir.FullName);
+                }
             }
-            foreach (DirectoryInfo secondDir in fileDir.GetDirectories())
+            catch (Exception ex)
             {
-                GetAllFiles(secondDir.FullName);
+                LogHelper.Error(ex);
             }
         }
 

@@ -129,6 +129,11 @@ namespace Growing.Authorware.Controls
                         {
                             angle = rt.Angle;
                         }
+                        else
+                        {
+                            rt = new RotateTransform(angle);
+                            item.RenderTransform = rt;
+                        }
                         // The increment is rounded per event, so 2.6 becomes 3. The remainder is
                         // not carried over, because startVector has already moved on.
                         rt.Angle = angle + Math.Round(angleDelta, 0);

@@ -496,8 +496,12 @@ namespace Growing.Authorware.Slides
                 {
                     angle = transform.Angle;
                 }
-                // Rotation is rounded to whole degrees per delta. The element needs a
-                // RotateTransform here; with any other transform, transform is null at this line.
+                else
+                {
+                    transform = new RotateTransform(angle);
+                    element.RenderTransform = transform;
+                }
+                // Rotation is rounded to whole degrees per delta.
                 transform.Angle = angle + Math.Round(deltaManipulation.Rotation, 0);
                 element.InvalidateMeasure();
             }

@@ -144,9 +144,9 @@ namespace Growing.AuthorwareCenter.Controls
                     {
                         urlPath = new Uri(path);
 
-                        // Only http is cached; a scheme other than http or file leaves bitmap
-                        // null, so nothing is posted.
-                        if ("http".Equals(urlPath.Scheme, StringComparison.CurrentCultureIgnoreCase))
+                        // Only http and https are cached; a scheme other than these or file
+                        // leaves bitmap null, so nothing is posted.
+                        if ("http".Equals(urlPath.Scheme, StringComparison.CurrentCultureIgnoreCase) || "https".Equals(urlPath.Scheme, StringComparison.CurrentCultureIgnoreCase))
                         {
                             // The cache file name is the MD5 hash of the whole url, with no
                             // extension.

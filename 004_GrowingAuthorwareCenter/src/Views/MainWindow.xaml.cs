@@ -2541,9 +2541,9 @@ namespace Growing.AuthorwareCenter.Views
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     bdLayer.Visibility = Visibility.Collapsed;
-                    // A null result means the API gave nothing; the loading layer is hidden and
-                    // only an error shows.
-                    if (t.Result != null)
+                    // A failed request or a null result means the API gave nothing; the loading
+                    // layer is hidden and only an error shows.
+                    if (!t.IsFaulted && t.Result != null)
                     {
                         CoursewareModel model = (CoursewareModel)t.Result.Vaule;
                         originalCourseware = model;

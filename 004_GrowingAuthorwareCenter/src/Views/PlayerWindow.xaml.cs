@@ -1973,8 +1973,8 @@ namespace Growing.AuthorwareCenter.Views
         {
             // Fetches the course info off the UI thread, then builds the download list on the UI
             // thread and hands it to ucCourseAnimation. Playback starts in
-            // FileDownloadWindow_DownloadComplated1. A null response shows the load-failure
-            // message and leaves the window open.
+            // FileDownloadWindow_DownloadComplated1. A failed request or a null response shows
+            // the load-failure message and leaves the window open.
             bdLayer.Visibility = Visibility.Visible;
             ucCourseAnimation.Visibility = Visibility.Visible;
 
@@ -1995,7 +1995,7 @@ namespace Growing.AuthorwareCenter.Views
                 {
                     bdLayer.Visibility = Visibility.Collapsed;
 
-                    if (t.Result != null)
+                    if (!t.IsFaulted && t.Result != null)
                     {
                         CoursewareModel courseware = t.Result.Vaule as CoursewareModel;
                         originalCourseware = courseware;

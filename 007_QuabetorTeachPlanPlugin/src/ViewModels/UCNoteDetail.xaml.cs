@@ -428,11 +428,13 @@ namespace Quabetor.TeachPlanPlugin.ViewModels
                         {
                             CommentList.Add(item);
                         }
-                        // The progress bar is hidden only here, after a non-null result has been
-                        // applied.
                         ejiangProgressBar.Visibility = Visibility.Hidden;
                     }));
                 }
+            }).ContinueWith(t =>
+            {
+                // Hidden as well when the request fails, returns nothing or cannot be read.
+                ucNoteDetail.Dispatcher.Invoke(new Action(() => { ejiangProgressBar.Visibility = Visibility.Hidden; }));
             });
         }
 

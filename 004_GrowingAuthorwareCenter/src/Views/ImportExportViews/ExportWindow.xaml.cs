@@ -77,6 +77,11 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
                     int index = 0;
                     foreach (Authorware.Models.RelationshipModel item in reList)
                     {
+                        if (bgWorker.CancellationPending)
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
                         //从互联网下载文件 (pictures, and the videos of a courseware opened from the cloud)
                         if (item.SourceFile.StartsWith("http"))
                         {
@@ -92,6 +97,11 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
                 #endregion
 
                 #region 压缩打包
+                if (bgWorker.CancellationPending)
+                {
+                    e.Cancel = true;
+                    return;
+                }
                 ZipFileFromDirectory(tileFolderPath, savePath, 6, document.ID.ToString());
                 #endregion
 
@@ -132,8 +142,8 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
         private void OnWorkCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             isBGWorking = false;
-            // Closing mid-export already set DialogResult and closed the window; the worker only
-            // checks for cancellation at its start, so it finishes and must not touch it again.
+            // Closing mid-export already set DialogResult and closed the window; the worker stops
+            // before the next file or the packing, and must not touch the window again.
             if (bgWorker.CancellationPending)
             {
                 return;

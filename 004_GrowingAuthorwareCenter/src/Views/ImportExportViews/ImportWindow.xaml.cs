@@ -103,6 +103,12 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
         private void OnWorkCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             isBGWorking = false;
+            // Closing mid-import stops the unzip before its next entry; nothing is loaded or
+            // reported then.
+            if (bgWorker.CancellationPending)
+            {
+                return;
+            }
             if (e.Error != null)
             {
                 OnImportError();
@@ -216,6 +222,10 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
                 ZipEntry entry;
                 while ((entry = inputStream.GetNextEntry()) != null)
                 {
+                    if (bgWorker.CancellationPending)
+                    {
+                        break;
+                    }
                     string fileName = Path.GetDirectoryName(unzippath);
                     string pathName = Path.GetFileName(entry.Name);
                     if (!string.IsNullOrEmpty(fileName))
@@ -271,6 +281,7 @@ namespace Growing.AuthorwareCenter.Views.ImportExportViews
             catch (Exception ex)
             {
                 LogHelper.Error(ex);
+                throw;
             }
         }
 
